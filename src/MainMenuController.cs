@@ -117,7 +117,7 @@ public class MainMenuController : UIScreen
 
     protected override void Handle_OnScreenChange(UIScreenType current, UIScreenType previous)
     {
-        if (current == UIScreenType.Menu)
+        if (current == UIScreenType.Main)
         {
             // Clearing this lets StartGame run once more; it is set after each start to ignore
             // repeated presses.
@@ -129,7 +129,7 @@ public class MainMenuController : UIScreen
             gameStart = Time.time;
         }
 
-        if (previous == UIScreenType.Game && current == UIScreenType.Menu)
+        if (previous == UIScreenType.Game && current == UIScreenType.Main)
         {
             // Only measured on a Game to Menu return; gameLenght feeds the rate and interstitial
             // checks below, so it must be set before them.

@@ -14,6 +14,8 @@ public class NotificationHandler : MonoBehaviour
 		extraMessage = null;
 		OneSignal.OSInFocusDisplayOption inFocusDisplaying = OneSignal.OSInFocusDisplayOption.None;
 		OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER")
+			.HandleNotificationReceived(HandleNotificationReceived)
+			.HandleNotificationOpened(HandleNotificationOpened)
 			.InFocusDisplaying(inFocusDisplaying)
 			.EndInit();
 	}

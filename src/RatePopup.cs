@@ -61,7 +61,7 @@ public class RatePopup : MonoBehaviour
 
 	public void ShowPopup()
 	{
-		TorsaBexDebug.Log("Rate popup : " + RateStatus);
+		GamePhoDebug.Log("Rate popup : " + RateStatus);
 		ShowRatePopup();
 	}
 	void ShowRatePopup()
@@ -83,20 +83,20 @@ public class RatePopup : MonoBehaviour
 		case MNDialogResult.RATED:
 			RateStatus = RatePopupStatus.Showed;
 			GameAnalytics.NewDesignEvent("RateMyApp_PopupRate_Yes");
-			TorsaBexDebug.Log("OpenStore");
+			GamePhoDebug.Log("OpenStore");
 			Application.OpenURL(UIScreenController.instance.storePageURLRate);
 			break;
 		case MNDialogResult.REMIND:
 			RateStatus = RatePopupStatus.Ignore;
 			GameAnalytics.NewDesignEvent("RateMyApp_PopupRate_No");
-			TorsaBexDebug.Log("No,Thanks");
+			GamePhoDebug.Log("No,Thanks");
 			break;
 		case MNDialogResult.DECLINED:
 			RateStatus = RatePopupStatus.Remind;
 			GameAnalytics.NewDesignEvent("RateMyApp_PopupRate_Later");
 			RateSessionCount = UIScreenController.instance.SessionCount;
 			RemindDate = System.DateTime.Now.ToString("M/d/yyyy");
-			TorsaBexDebug.Log("Remind Me Later");
+			GamePhoDebug.Log("Remind Me Later");
 			break;
 		}
 		

@@ -97,7 +97,7 @@ namespace SecretIO
 				// If the look up found a product for this device's store and that product is ready to be sold ... 
 				if (product != null && product.availableToPurchase)
 				{
-					TorsaBexDebug.Log(string.Format("Purchasing product asychronously: '{0}'", product.definition.id));
+					GamePhoDebug.Log(string.Format("Purchasing product asychronously: '{0}'", product.definition.id));
 					// ... buy the product. Expect a response either through ProcessPurchase or OnPurchaseFailed 
 					// asynchronously.
 					m_StoreController.InitiatePurchase(product);
@@ -128,7 +128,7 @@ namespace SecretIO
 			if (!IsInitialized())
 			{
 				// ... report the situation and stop restoring. Consider either waiting longer, or retrying initialization.
-				TorsaBexDebug.Log("RestorePurchases FAIL. Not initialized.");
+				GamePhoDebug.Log("RestorePurchases FAIL. Not initialized.");
 				return;
 			}
 
@@ -137,7 +137,7 @@ namespace SecretIO
 			 Application.platform == RuntimePlatform.OSXPlayer)
 			{
 				// ... begin restoring purchases
-				TorsaBexDebug.Log("RestorePurchases started ...");
+				GamePhoDebug.Log("RestorePurchases started ...");
 
 				// Fetch the Apple store-specific subsystem.
 				var apple = m_StoreExtensionProvider.GetExtension<IAppleExtensions>();
@@ -147,21 +147,21 @@ namespace SecretIO
 				{
 					// The first phase of restoration. If no more responses are received on ProcessPurchase then 
 					// no purchases are available to be restored.
-					TorsaBexDebug.Log("RestorePurchases continuing: " + result + ". If no further messages, no purchases available to restore.");
+					GamePhoDebug.Log("RestorePurchases continuing: " + result + ". If no further messages, no purchases available to restore.");
 				});
 			}
 			// Otherwise ...
 			else if (Application.platform == RuntimePlatform.Android)
 			{
 				// ... begin restoring purchases
-				TorsaBexDebug.Log("RestorePurchases started ...");
+				GamePhoDebug.Log("RestorePurchases started ...");
 
 				var item = m_StoreController.products.WithID(nonConsumableRemoveAds);
 				if (item != null)
 				{
 					if (item.hasReceipt)
 					{
-						TorsaBexDebug.Log("Restore item : " + item.definition.id);
+						GamePhoDebug.Log("Restore item : " + item.definition.id);
 					}
 				}
 			}
@@ -177,7 +177,7 @@ namespace SecretIO
 		/// Called when Unity IAP is ready to make purchases.
 		public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
 		{
-			TorsaBexDebug.Log("OnInitialized: PASS");
+			GamePhoDebug.Log("OnInitialized: PASS");
 
 			// Overall Purchasing system, configured with products for this application.
 			m_StoreController = controller;
@@ -202,7 +202,7 @@ namespace SecretIO
 							// On Google Play, result has a single product ID.
 							IPurchaseReceipt[] result = validator.Validate(p.receipt);
 
-							TorsaBexDebug.Log("Old Valid receipt");
+							GamePhoDebug.Log("Old Valid receipt");
 
 							PurchaseValidated = PurchaseStatus.OldValid;
 						}
@@ -231,7 +231,7 @@ namespace SecretIO
 		public void OnInitializeFailed(InitializationFailureReason error)
 		{
 			// Purchasing set-up has not succeeded. Check error for reason. Consider sharing this reason with the user.
-			TorsaBexDebug.Log("OnInitializeFailed InitializationFailureReason:" + error);
+			GamePhoDebug.Log("OnInitializeFailed InitializationFailureReason:" + error);
 		}
 
 
@@ -263,7 +263,7 @@ namespace SecretIO
 			{
 				if (String.Equals(args.purchasedProduct.definition.id, nonConsumableRemoveAds, StringComparison.Ordinal))
 				{
-					TorsaBexDebug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}' Receipt:{1}", args.purchasedProduct.definition.id, args.purchasedProduct.receipt));
+					GamePhoDebug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}' Receipt:{1}", args.purchasedProduct.definition.id, args.purchasedProduct.receipt));
 					AdManager.instance.PurchaseNoAds();
 
 					if (PurchaseValidated == PurchaseStatus.None || PurchaseValidated == PurchaseStatus.OldInvalid || PurchaseValidated == PurchaseStatus.Invalid)

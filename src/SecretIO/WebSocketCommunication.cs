@@ -33,7 +33,8 @@ namespace SecretIO
             Scores,
             Murder,
             KickedOut,
-            InstantMove
+            InstantMove,
+            Ping
         }
 
         public delegate void TurnAction(UnitDirection direction);

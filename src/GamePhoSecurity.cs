@@ -1,6 +1,6 @@
 using UnityEngine.Purchasing.Security;
 
-public class TorsaBexSecurity
+public class GamePhoSecurity
 {
 	private static readonly string secret = "REPLACE_WITH_32_CHAR_SECRET_KEY!";
 	public static readonly string onlineKey = "REPLACE_WITH_32_CHAR_ONLINE_KEY!";

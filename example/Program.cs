@@ -1,0 +1,44 @@
+// Landix's start: builds the scene, runs frames in real time and executes the device commands read from standard input.
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        Engine.RealTime = true;
+        LandixScene.Build();
+        Engine.Run(1.5f);
+
+        ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+        bool ended = false;
+        Thread reader = new Thread(() =>
+        {
+            string l;
+            while ((l = Console.In.ReadLine()) != null) lines.Enqueue(l);
+            ended = true;
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        while (!DeviceCommands.Quitted)
+        {
+            string line;
+            if (lines.TryDequeue(out line))
+            {
+                string[] p = line.Trim().Split(' ');
+                float seconds;
+                if (p.Length == 2 && p[0] == "wait" && float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    Engine.Run(seconds);
+                else
+                    Console.Write(DeviceCommands.Execute(line));
+            }
+            else if (ended && lines.IsEmpty) break;
+            else Engine.Frame();
+        }
+        if (!DeviceCommands.Quitted) Device.Quit();
+    }
+}

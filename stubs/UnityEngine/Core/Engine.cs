@@ -1,0 +1,478 @@
+// Stand-in for the Unity engine's player loop: the frame (Start/Update/coroutines/LateUpdate/end of frame/destroys),
+// the life-cycle messages, Time, coroutines and yield instructions, and SceneManager (scene 0 rebuilt by a builder).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        public static float FrameStep = 1f / 30f;
+        public static bool RealTime;
+        public static int FrameCount { get; private set; }
+        public static event Action OnUpdate;
+
+        internal static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<Component> scripts = new List<Component>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static List<Coroutine> endOfFrame = new List<Coroutine>();
+        internal static readonly List<Invocation> invocations = new List<Invocation>();
+        static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+        static Action sceneBuilder;
+        internal static bool sceneLoadPending, quiet;
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        static double nextTick = -1;
+
+        internal sealed class Invocation { public MonoBehaviour owner; public string name; public float at, repeat; public bool cancelled; }
+
+        public static IEnumerable<GameObject> AllObjects { get { return objects.FindAll(g => !g.destroyed); } }
+        public static void RegisterScene(Action build) { sceneBuilder = build; }
+
+        public static void Run(float seconds)
+        {
+            float end = Time.unscaledTime + seconds - FrameStep * 0.01f;
+            do Frame(); while (Time.unscaledTime < end);
+        }
+
+        public static bool RunUntil(Func<bool> done, float maxSeconds)
+        {
+            float end = Time.unscaledTime + maxSeconds;
+            while (!done())
+            {
+                if (Time.unscaledTime >= end) return done();
+                Frame();
+            }
+            return true;
+        }
+
+        public static void Frame()
+        {
+            if (RealTime)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (nextTick < 0 || now - nextTick > 1) nextTick = now;
+                else if (nextTick > now) Thread.Sleep((int)((nextTick - now) * 1000));
+                nextTick += FrameStep;
+            }
+            FrameCount++;
+            Time.Advance(FrameStep);
+            Input.BeginFrame();
+            RunStarts();
+            Each(m => m.FixedUpdate);
+            Each(m => m.Update);
+            StepCoroutines();
+            RunInvokes();
+            if (OnUpdate != null)
+                foreach (Action a in OnUpdate.GetInvocationList()) Guard(a);
+            RunStarts();
+            Each(m => m.LateUpdate);
+            var eof = endOfFrame; endOfFrame = new List<Coroutine>();
+            foreach (var c in eof) if (!c.done) c.Run();
+            Each(m => m.OnGUI);
+            ProcessDestroys();
+            if (sceneLoadPending) LoadScene();
+            scripts.RemoveAll(c => c.destroyed);
+            coroutines.RemoveAll(c => c.done);
+            invocations.RemoveAll(i => i.cancelled);
+            Input.EndFrame();
+        }
+
+        static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
+
+        static bool Live(Component c) { return !c.destroyed && c.enabledCalled && c.go != null && !c.go.destroyed; }
+
+        static void Each(Func<Messages, MethodInfo> pick)
+        {
+            foreach (var c in scripts.ToArray())
+            {
+                var m = pick(c.msgs);
+                if (m != null && c.started && Live(c)) Send(c, m);
+            }
+        }
+
+        static void RunStarts()
+        {
+            for (int pass = 0; pass < 10; pass++)
+            {
+                bool any = false;
+                foreach (var c in scripts.ToArray())
+                {
+                    if (c.started || !Live(c)) continue;
+                    c.started = any = true;
+                    if (c.msgs.Start == null) continue;
+                    if (c.msgs.Start.ReturnType == typeof(IEnumerator))
+                    {
+                        IEnumerator e = null;
+                        try { e = (IEnumerator)c.msgs.Start.Invoke(c, null); } catch (TargetInvocationException x) { Log(x.InnerException ?? x); }
+                        if (e != null) ((MonoBehaviour)c).StartCoroutine(e);
+                    }
+                    else Send(c, c.msgs.Start);
+                }
+                if (!any) return;
+            }
+        }
+
+        static void StepCoroutines()
+        {
+            foreach (var c in coroutines.ToArray())
+            {
+                if (c.done || c.wait == null || FrameCount <= c.yieldFrame) continue;
+                bool go;
+                try { go = c.wait(); } catch (Exception e) { Log(e); c.Finish(); continue; }
+                if (go) { c.wait = null; c.Run(); }
+            }
+        }
+
+        static void RunInvokes()
+        {
+            foreach (var i in invocations.ToArray())
+            {
+                if (i.cancelled || Time.time < i.at) continue;
+                if (!Object.Alive(i.owner)) { i.cancelled = true; continue; }
+                if (i.repeat > 0) i.at += i.repeat; else { i.cancelled = true; i.owner.invokes.Remove(i); }
+                var m = Messages.FindMethod(i.owner.GetType(), i.name, 0);
+                if (m != null) Send(i.owner, m);
+            }
+        }
+
+        internal static void Log(Exception e) { if (!quiet) Debug.LogException(e); }
+
+        internal static void Send(Component c, MethodInfo m, params object[] args)
+        {
+            try { m.Invoke(c, args.Length == 0 ? null : args); }
+            catch (TargetInvocationException e) { Log(e.InnerException ?? e); }
+            catch (Exception e) { Log(e); }
+        }
+
+        internal static void Register(GameObject go) { objects.Add(go); }
+        internal static void Track(Component c)
+        {
+            c.msgs = Messages.For(c.GetType());
+            if (c.msgs.any) scripts.Add(c);
+        }
+        internal static int RootIndex(Transform t)
+        {
+            int i = 0;
+            foreach (var g in objects) { if (g.tr == t) return i; if (!g.destroyed && g.tr.parentT == null) i++; }
+            return -1;
+        }
+
+        // Brings each component of the hierarchy in line with its active/enabled state: Awake, OnEnable, OnDisable.
+        internal static void Refresh(GameObject go)
+        {
+            if (go.destroyed) return;
+            foreach (var c in go.comps.ToArray()) if (c.go == go) RefreshComponent(c);
+            foreach (var ch in go.tr.children.ToArray()) Refresh(ch.go);
+        }
+
+        internal static void RefreshComponent(Component c)
+        {
+            var go = c.go;
+            if (go == null || c.destroyed || go.destroyed) return;
+            bool active = go.activeInHierarchy && !c.dying;
+            if (active && !c.awoken)
+            {
+                c.awoken = true;
+                if (c.msgs != null && c.msgs.Awake != null) Send(c, c.msgs.Awake);
+                if (c.destroyed) return;
+                active = go.activeInHierarchy && !c.dying;
+            }
+            var b = c as Behaviour;
+            bool want = active && (b == null || b.on);
+            if (!active) { var mb = c as MonoBehaviour; if (mb != null && mb.routines.Count > 0) mb.StopAllCoroutines(); }
+            if (want == c.enabledCalled) return;
+            c.enabledCalled = want;
+            if (c.msgs == null) return;
+            var m = want ? c.msgs.OnEnable : c.msgs.OnDisable;
+            if (m != null) Send(c, m);
+        }
+
+        internal static void QueueDestroy(Object o, float at) { destroyQueue.Add(new KeyValuePair<Object, float>(o, at)); }
+
+        static void ProcessDestroys()
+        {
+            for (int pass = 0; pass < 10 && destroyQueue.Count > 0; pass++)
+            {
+                var due = destroyQueue.FindAll(p => p.Value <= Time.time);
+                if (due.Count == 0) return;
+                destroyQueue.RemoveAll(p => p.Value <= Time.time);
+                foreach (var p in due) Kill(p.Key);
+            }
+        }
+
+        // Destroys now: OnDisable and OnDestroy (children too), then the object reads as null.
+        internal static void Kill(Object o)
+        {
+            if (!Object.Alive(o)) return;
+            var go = o as GameObject;
+            var comp = o as Component;
+            if (comp is Transform) go = comp.go;
+            else if (comp != null)
+            {
+                comp.dying = true;
+                RefreshComponent(comp);
+                if (comp.awoken && comp.msgs != null && comp.msgs.OnDestroy != null) Send(comp, comp.msgs.OnDestroy);
+                var mb = comp as MonoBehaviour;
+                if (mb != null) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+                comp.destroyed = true;
+                if (comp.go != null) comp.go.comps.Remove(comp);
+                return;
+            }
+            if (go == null) { o.destroyed = true; return; }
+            if (go.destroyed || go.dying) return;
+            go.dying = true;
+            Refresh(go);
+            var all = new List<GameObject>();
+            Collect(go, all);
+            foreach (var g in all)
+                foreach (var c in g.comps.ToArray())
+                {
+                    if (c.awoken && c.msgs != null && c.msgs.OnDestroy != null) Send(c, c.msgs.OnDestroy);
+                    var mb = c as MonoBehaviour;
+                    if (mb != null) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+                }
+            foreach (var g in all)
+            {
+                foreach (var c in g.comps) c.destroyed = true;
+                g.destroyed = true;
+                objects.Remove(g);
+            }
+            if (go.tr.parentT != null) go.tr.parentT.children.Remove(go.tr);
+        }
+
+        static void Collect(GameObject go, List<GameObject> into)
+        {
+            into.Add(go);
+            foreach (var ch in go.tr.children.ToArray()) Collect(ch.go, into);
+        }
+
+        static void LoadScene()
+        {
+            sceneLoadPending = false;
+            foreach (var g in objects.ToArray()) if (!g.destroyed && g.tr.parentT == null && !g.keep) Kill(g);
+            destroyQueue.Clear();
+            Time.timeSinceLevelLoad = 0;
+            if (sceneBuilder != null) Guard(sceneBuilder);
+        }
+
+        public static void Reset()
+        {
+            quiet = true;
+            try
+            {
+                foreach (var g in objects.ToArray()) if (!g.destroyed && g.tr.parentT == null) Kill(g);
+                foreach (var g in objects.ToArray()) Kill(g);
+            }
+            finally { quiet = false; }
+            objects.Clear(); scripts.Clear(); coroutines.Clear(); endOfFrame.Clear(); invocations.Clear(); destroyQueue.Clear();
+            sceneBuilder = null; sceneLoadPending = false; OnUpdate = null;
+            FrameCount = 0; nextTick = -1;
+            Time.ResetAll();
+            Input.Reset();
+            Device.ResetAll();
+            Debug.ErrorCount = 0;
+            PlayerPrefs.Reload();
+            Resources.UnloadUnusedAssets();
+        }
+    }
+
+    public static class Time
+    {
+        static float scale = 1f;
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static float timeSinceLevelLoad { get; internal set; }
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get { return time; } }
+        public static int frameCount { get { return Engine.FrameCount; } }
+        public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
+
+        internal static void Advance(float step)
+        {
+            unscaledDeltaTime = step; deltaTime = step * scale;
+            time += deltaTime; unscaledTime += step; realtimeSinceStartup += step; timeSinceLevelLoad += deltaTime;
+        }
+        internal static void ResetAll()
+        {
+            scale = 1f; time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+
+    public class YieldInstruction { }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public virtual bool isDone { get { return true; } }
+        public virtual float progress { get { return isDone ? 1f : 0f; } }
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public virtual void Reset() { }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return !predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return predicate(); } }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        float until = -1f;
+        public float waitTime { get; set; }
+        public WaitForSecondsRealtime(float time) { waitTime = time; }
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (until < 0) until = Time.realtimeSinceStartup + waitTime;
+                if (Time.realtimeSinceStartup < until) return true;
+                until = -1f;
+                return false;
+            }
+        }
+        public override void Reset() { until = -1f; }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator routine;
+        internal string method;
+        internal bool done;
+        internal Func<bool> wait;
+        internal int yieldFrame;
+        internal Coroutine child;
+        readonly List<Coroutine> waiters = new List<Coroutine>();
+        static readonly Func<bool> always = () => true;
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!Object.Alive(owner) || !owner.go.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.Alive(owner) ? owner.name : "null") + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine { owner = owner, routine = routine, method = method };
+            owner.routines.Add(c);
+            Engine.coroutines.Add(c);
+            c.Run();
+            return c;
+        }
+
+        internal void Stop()
+        {
+            if (done) return;
+            done = true; wait = null;
+            owner.routines.Remove(this);
+            if (child != null) child.Stop();
+        }
+
+        internal void Finish()
+        {
+            if (done) return;
+            Stop();
+            foreach (var w in waiters.ToArray()) if (!w.done) w.Run();
+            waiters.Clear();
+        }
+
+        internal void Run()
+        {
+            for (int guard = 0; guard < 100000 && !done; guard++)
+            {
+                object y;
+                try
+                {
+                    if (!routine.MoveNext()) { Finish(); return; }
+                    y = routine.Current;
+                }
+                catch (Exception e) { Engine.Log(e); Finish(); return; }
+                if (done) return;
+                if (!Prepare(y)) return;
+            }
+        }
+
+        // Sets up the wait for a yielded value; true means go on at once.
+        bool Prepare(object y)
+        {
+            yieldFrame = Engine.FrameCount;
+            child = null;
+            if (y == null || y.GetType().IsPrimitive || y is WaitForFixedUpdate) { wait = always; return false; }
+            if (y is WaitForEndOfFrame) { Engine.endOfFrame.Add(this); return false; }
+            var ws = y as WaitForSeconds;
+            if (ws != null) { float t = Time.time + ws.seconds; wait = () => Time.time >= t; return false; }
+            var co = y as Coroutine;
+            if (co != null) { if (co.done) return true; co.waiters.Add(this); return false; }
+            var cy = y as CustomYieldInstruction;
+            if (cy != null) { if (!cy.keepWaiting) return true; wait = () => !cy.keepWaiting; return false; }
+            var ao = y as AsyncOperation;
+            if (ao != null) { wait = () => ao.isDone; return false; }
+            var en = y as IEnumerator;
+            if (en != null)
+            {
+                var sub = new Coroutine { owner = owner, routine = en };
+                owner.routines.Add(sub); Engine.coroutines.Add(sub);
+                child = sub;
+                sub.Run();
+                if (sub.done) { child = null; return true; }
+                sub.waiters.Add(this);
+                return false;
+            }
+            var p = y.GetType().GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
+            if (p != null && p.PropertyType == typeof(bool)) { wait = () => (bool)p.GetValue(y); return false; }
+            wait = always;
+            return false;
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        internal int index;
+        public int buildIndex { get { return index; } }
+        public string name { get { return "Scene" + index; } }
+        public bool isLoaded { get { return true; } }
+        public bool IsValid() { return true; }
+    }
+
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public static class SceneManager
+    {
+        public static int sceneCount { get { return 1; } }
+        public static Scene GetActiveScene() { return new Scene(); }
+        public static void LoadScene(int sceneBuildIndex) { Engine.sceneLoadPending = true; }
+        public static void LoadScene(string sceneName) { Engine.sceneLoadPending = true; }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Engine.sceneLoadPending = true; }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.sceneLoadPending = true; }
+    }
+}

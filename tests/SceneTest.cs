@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test launches the example's scene on its own data folder (PlayerPrefs, custom skins).
+public abstract class SceneTest : IDisposable
+{
+    protected readonly string Data = Path.Combine(Path.GetTempPath(), "landix-test-" + Guid.NewGuid().ToString("N"));
+
+    protected SceneTest()
+    {
+        Environment.SetEnvironmentVariable("LANDIX_DATA", Data);
+        Environment.SetEnvironmentVariable("LANDIX_HOSTS", "203.0.113.10:9000=127.0.0.1:19000,203.0.113.10:80=127.0.0.1:19080");
+        Launch();
+    }
+
+    // A launch of the app: everything of the last one is gone but the data folder.
+    protected void Launch()
+    {
+        Engine.Reset();
+        LandixScene.Build();
+        Engine.Run(1f);
+    }
+
+    protected static string Do(params string[] commands)
+    {
+        string output = "";
+        foreach (string command in commands) output += DeviceCommands.Execute(command);
+        return output;
+    }
+
+    public virtual void Dispose()
+    {
+        Engine.Reset();
+        try { Directory.Delete(Data, true); } catch (IOException) { }
+    }
+}
