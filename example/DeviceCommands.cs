@@ -46,7 +46,7 @@ public static class DeviceCommands
                 break;
             case "click":
                 GameObject target = Find(line.Substring(line.IndexOf(' ') + 1).Trim());
-                if (target == null) { Console.WriteLine("no active object " + a); return; }
+                if (target == null) { Console.WriteLine("no object on screen: " + line.Substring(line.IndexOf(' ') + 1).Trim()); return; }
                 Device.Click(target);
                 Frames(2);
                 break;
@@ -54,6 +54,7 @@ public static class DeviceCommands
                 Toggle toggle = Get<Toggle>(a);
                 if (toggle == null) return;
                 if (rest != "on" && rest != "off") { Console.WriteLine("usage: toggle NAME on|off"); return; }
+                if (!toggle.IsInteractable()) { Console.WriteLine("not interactable: " + a); return; }
                 toggle.isOn = rest == "on";
                 Frames(2);
                 break;
@@ -150,6 +151,7 @@ public static class DeviceCommands
     {
         Vector2 dir;
         if (!Direction(name, out dir)) return;
+        Frames(1); // a pad shown this frame gets its Start first
         JoystickDPad pad = null;
         foreach (GameObject go in Active())
             if (go.GetComponent<JoystickDPad>() != null) { pad = go.GetComponent<JoystickDPad>(); break; }
@@ -172,7 +174,7 @@ public static class DeviceCommands
     {
         GameObject go = Find(name);
         T c = go != null ? go.GetComponent<T>() : null;
-        if (c == null) Console.WriteLine("no active " + typeof(T).Name + " " + name);
+        if (c == null) Console.WriteLine("no " + typeof(T).Name + " on screen: " + name);
         return c;
     }
 
@@ -192,13 +194,13 @@ public static class DeviceCommands
         for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), list);
     }
 
-    // NAME, or NAME#k for the k-th (from 0) active object of that name; failing a name, the active button
-    // showing the sprite NAME (e.g. a skin in the shop).
+    // NAME, or NAME#k for the k-th (from 0) object of that name on screen; failing a name, the button on screen
+    // showing the sprite NAME (e.g. a skin in the shop). Objects of hidden screens and closed popups are not found.
     public static GameObject Find(string name)
     {
         int k = 0, hash = name.LastIndexOf('#');
         if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
-        List<GameObject> active = Active();
+        List<GameObject> active = Active().FindAll(go => Visible(go.transform));
         foreach (GameObject go in active)
             if (go.name == name && k-- == 0) return go;
         foreach (GameObject go in active)

@@ -9,6 +9,9 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        // A landscape phone, as the game's canvas (1920x1080 reference) is laid out for.
+        Device.SetScreen(1920, 1080, 420);
+        Screen.orientation = ScreenOrientation.LandscapeLeft;
         Engine.RealTime = true;
         LandixScene.Build();
         Engine.Run(1.5f);
