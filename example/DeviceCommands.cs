@@ -58,6 +58,14 @@ public static class DeviceCommands
                 toggle.isOn = rest == "on";
                 Frames(2);
                 break;
+            case "slide":
+                Slider slider = Get<Slider>(a);
+                float to;
+                if (slider == null) return;
+                if (rest == null || !float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out to)) { Console.WriteLine("usage: slide NAME VALUE"); return; }
+                slider.value = to;
+                Frames(1);
+                break;
             case "type":
                 InputField field = Get<InputField>(a);
                 if (field == null) return;
@@ -113,6 +121,9 @@ public static class DeviceCommands
                 Frames(2);
                 break;
             case "bot":
+                // The bot steers by the player's online grid, which exists once the server has sent its info.
+                if (MultiplayerGridManager.instance == null || MultiplayerGridManager.instance.gridCells == null)
+                { Console.WriteLine("no online grid yet: play an online round first"); return; }
                 GameObject bot = new GameObject("Bot");
                 bot.SetActive(false);
                 bot.AddComponent<SpriteRenderer>();

@@ -10,11 +10,20 @@ public abstract class SceneTest : IDisposable
 {
     protected readonly string Data = Path.Combine(Path.GetTempPath(), "landix-test-" + Guid.NewGuid().ToString("N"));
 
+    // The stand-in server's ports for tests that start it (StandInServer.Start(LobbyPort, PromoPort)).
+    protected static readonly int LobbyPort = Port("LANDIX_TEST_LOBBY_PORT", 19000), PromoPort = Port("LANDIX_TEST_PROMO_PORT", 19080);
+
     protected SceneTest()
     {
         Environment.SetEnvironmentVariable("LANDIX_DATA", Data);
-        Environment.SetEnvironmentVariable("LANDIX_HOSTS", "203.0.113.10:9000=127.0.0.1:19000,203.0.113.10:80=127.0.0.1:19080");
+        Environment.SetEnvironmentVariable("LANDIX_HOSTS", "203.0.113.10:9000=127.0.0.1:" + LobbyPort + ",203.0.113.10:80=127.0.0.1:" + PromoPort);
         Launch();
+    }
+
+    static int Port(string variable, int fallback)
+    {
+        int port;
+        return int.TryParse(Environment.GetEnvironmentVariable(variable), out port) ? port : fallback;
     }
 
     // A launch of the app: everything of the last one is gone but the data folder.

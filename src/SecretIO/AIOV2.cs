@@ -823,20 +823,20 @@ namespace SecretIO
             List<int> proprityList = new List<int>();
 
             int w_diff = targetPosition.X - gridPosition.X;
-            int h_diff = targetPosition.Y - gridPosition.Y;
+            int h_diff = gridPosition.Y - targetPosition.Y;
 
             GridPosition nextPos;
             int nextDir = 0;
 
             // Picks a neighbour for the quadrant the target lies in. The two steps that close the
             // gap go first in the priority list and the two that move away go last. For example,
-            // w_diff < 0 and h_diff > 0 gives Left (Y + 1), then Down (X - 1), then Up, then
+            // w_diff < 0 and h_diff > 0 gives Left (Y - 1), then Down (X - 1), then Up, then
             // Right.
             if (w_diff < 0 && h_diff > 0)
             {
                 GamePhoDebug.Log("D");
-                nextPos = gridPosition + new GridPosition(0, 1);
-                // Y + 1 is Left, Y - 1 is Right, X + 1 is Up and X - 1 is Down, the same mapping
+                nextPos = gridPosition + new GridPosition(0, -1);
+                // Y - 1 is Left, Y + 1 is Right, X + 1 is Up and X - 1 is Down, the same mapping
                 // the move block at the end uses.
                 distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
@@ -846,7 +846,7 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(1, 0);
                 distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, -1);
+                nextPos = gridPosition + new GridPosition(0, 1);
                 distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
@@ -858,7 +858,7 @@ namespace SecretIO
             else if (w_diff >= 0 && h_diff > 0)
             {
                 GamePhoDebug.Log("B");
-                nextPos = gridPosition + new GridPosition(0, 1);
+                nextPos = gridPosition + new GridPosition(0, -1);
                 distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
@@ -867,7 +867,7 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(-1, 0);
                 distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, -1);
+                nextPos = gridPosition + new GridPosition(0, 1);
                 distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
@@ -879,7 +879,7 @@ namespace SecretIO
             else if (w_diff >= 0 && h_diff < 0)
             {
                 GamePhoDebug.Log("A");
-                nextPos = gridPosition + new GridPosition(0, -1);
+                nextPos = gridPosition + new GridPosition(0, 1);
                 distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
@@ -888,7 +888,7 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(-1, 0);
                 distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, 1);
+                nextPos = gridPosition + new GridPosition(0, -1);
                 distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
@@ -900,7 +900,7 @@ namespace SecretIO
             else if (w_diff < 0 && h_diff < 0)
             {
                 GamePhoDebug.Log("C");
-                nextPos = gridPosition + new GridPosition(0, -1);
+                nextPos = gridPosition + new GridPosition(0, 1);
                 distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);
@@ -909,7 +909,7 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(1, 0);
                 distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, 1);
+                nextPos = gridPosition + new GridPosition(0, -1);
                 distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
@@ -924,10 +924,10 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(-1, 0);
                 distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, 1);
+                nextPos = gridPosition + new GridPosition(0, -1);
                 distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, -1);
+                nextPos = gridPosition + new GridPosition(0, 1);
                 distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
@@ -945,10 +945,10 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(1, 0);
                 distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, 1);
+                nextPos = gridPosition + new GridPosition(0, -1);
                 distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
-                nextPos = gridPosition + new GridPosition(0, -1);
+                nextPos = gridPosition + new GridPosition(0, 1);
                 distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);

@@ -18,9 +18,9 @@ namespace SecretIO
 
         [SerializeField] private string appKey = "landix-app";
         [SerializeField] private string interstitialPlacement = "interstitial";
-        // Seconds of play, counted from the first game after an interstitial, before the next one
-        // may be shown.
-        [SerializeField] private float interstitialGap = 60f;
+        // Seconds counted from the first game after an interstitial before the next one may be
+        // shown: the menu asks after games over 15 s, and such a game may show one.
+        [SerializeField] private float interstitialGap = 15f;
 
         private bool counting;
         private float countDownStart;

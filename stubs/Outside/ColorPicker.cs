@@ -14,6 +14,9 @@ public class ColorPicker : MonoBehaviour
     float r = 1f, g, b, a = 1f, h, s = 1f, v = 1f;
     public ColorChangedEvent onValueChanged = new ColorChangedEvent();
 
+    // Announces its starting colour, so listeners added in Awake begin with it.
+    void Start() { Changed(); }
+
     public Color CurrentColor
     {
         get { return new Color(r, g, b, a); }

@@ -51,7 +51,7 @@ internal static class GameRoom
 {
     // WebSocketCommunication.EventType numbers.
     private const int ServerInfo = 0, Init = 1, Move = 2, Viewport = 3, AreaFilled = 4, PlayerConnected = 5,
-        PlayerDied = 6, Scores = 7, Murder = 8, KickedOut = 9;
+        PlayerDied = 6, Scores = 7, Murder = 8, KickedOut = 9, Ping = 11;
     // UnitDirection Up 0, Right 1, Down 2, Left 3: Up/Down change x (row), Right/Left change y (column).
     private static readonly int[] dx = { 1, 0, -1, 0 }, dy = { 0, 1, 0, -1 };
 
@@ -109,6 +109,7 @@ internal static class GameRoom
     internal static void Opened(GameSession session)
     {
         session.Push(Json(new { type = ServerInfo, areaSize = size, maxPlayerCount = players.Length }));
+        session.Push(Json(new { type = Ping }));   // the bot (MultiplayerAI) answers a ping with its join
     }
 
     internal static void Message(GameSession session, string text)
@@ -156,16 +157,24 @@ internal static class GameRoom
         }
     }
 
-    // A free centre for a new base (3x3, 5x5 when bigger), or null when the map has no room.
+    // A free centre for a new base (3x3, 5x5 when bigger), or null when the map has no room. The first tries stay
+    // within 12 cells of a player already in the room, so newcomers (the bot too) come into each other's view.
     internal static int[] FreeSpot(bool bigger)
     {
         lock (gate)
         {
             int half = bigger ? 2 : 1, margin = half + 2;
             if (size - 2 * margin <= 0) return null;
+            ServerPlayer[] present = players.Where(p => p != null).ToArray();
             for (int attempt = 0; attempt < 400; attempt++)
             {
                 int x = random.Next(margin, size - margin), y = random.Next(margin, size - margin);
+                if (attempt < 200 && present.Length > 0)
+                {
+                    ServerPlayer near = present[random.Next(present.Length)];
+                    x = Math.Clamp(near.X + random.Next(-12, 13), margin, size - margin - 1);
+                    y = Math.Clamp(near.Y + random.Next(-12, 13), margin, size - margin - 1);
+                }
                 if (IsFree(x, y, half)) return new[] { x, y };
             }
             return null;
@@ -209,7 +218,7 @@ internal static class GameRoom
 
         ServerPlayer p = new ServerPlayer
         {
-            Id = slot + 1, X = spot[0], Y = spot[1], Dir = random.Next(4), Session = session,
+            Id = slot + 1, X = spot[0], Y = spot[1], Dir = Facing(spot[0], spot[1]), Session = session,
             Name = StandInServer.Str(message, "name") ?? "Player", Image = StandInServer.Str(message, "imageData") ?? "",
             Skin = skin, VpW = Int(message, "vpW", 0), VpH = Int(message, "vpH", 0)
         };
@@ -229,6 +238,13 @@ internal static class GameRoom
         foreach (ServerPlayer o in players)
             if (o != null && o != p) o.Session.Push(connected);
         StandInServer.Record("join: id=" + p.Id + " " + p.Name + " at " + p.X + "," + p.Y + " direction " + p.Dir + (bigger ? " (bigger base)" : ""));
+    }
+
+    // A new player starts towards the farthest border (Up, Right, Down, Left: room ahead of each).
+    private static int Facing(int x, int y)
+    {
+        int[] room = { size - 1 - x, size - 1 - y, x, y };
+        return Array.IndexOf(room, room.Max());
     }
 
     private static void Turn(GameSession session, int direction)
