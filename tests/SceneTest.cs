@@ -30,6 +30,7 @@ public abstract class SceneTest : IDisposable
     protected void Launch()
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(5); // the same bases and names every run
         LandixScene.Build();
         Engine.Run(1f);
     }

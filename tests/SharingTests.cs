@@ -15,9 +15,10 @@ public class SharingTests : SceneTest
     }
 
     // Requests of the constructor's launch (session 1, made before any server ran) are left out.
-    static int Logged(string prefix)
+    static int Logged(string prefix, int session = 0)
     {
-        lock (StandInServer.Log) return StandInServer.Log.Count(l => l.StartsWith(prefix) && !l.EndsWith(" session=1"));
+        lock (StandInServer.Log) return StandInServer.Log.Count(l => l.StartsWith(prefix) && !l.EndsWith(" session=1")
+            && (session == 0 || l.EndsWith(" session=" + session)));
     }
 
     [Fact]
@@ -159,7 +160,7 @@ public class SharingTests : SceneTest
         Assert.True(Engine.RunUntil(() => PlayerPrefs.GetInt("FirstOpenSended") == 1 && PlayerPrefs.GetInt("OnlineOpenSended") == 1, 10));
 
         Launch();
-        Assert.True(Engine.RunUntil(() => Logged("promo ads: ") == 2, 10));
+        Assert.True(Engine.RunUntil(() => Logged("promo ads: ", UIScreenController.instance.SessionCount) == 1, 10));
         Engine.Run(0.5f);
         Assert.Equal(1, Logged("promo action: FIRST_OPENED"));
         Assert.Equal(1, Logged("promo action: ONLINE_UNLOCKED"));
