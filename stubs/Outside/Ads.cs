@@ -1,5 +1,5 @@
 // Stand-in for a mobile ad network SDK (interstitial and rewarded video ads, the kind of plugin AdManager
-// calls): no network; an ad "loads" at once when the network has fill, showing it prints to stdout, and the
+// calls): no network; an ad "loads" at once when the SDK is initialized, showing it prints to stdout, and the
 // ad completes (a rewarded one is finished unless the viewer is set to skip it).
 using System;
 using System.Collections.Generic;
@@ -12,8 +12,6 @@ namespace AdNetwork
     public static class Ads
     {
         public static bool IsInitialized { get; private set; }
-        public static string AppKey { get; private set; }
-        public static bool HasFill = true;
         public static bool SkipRewarded;
         public static readonly List<string> ShownAds = new List<string>();
 
@@ -21,16 +19,15 @@ namespace AdNetwork
 
         public static void Initialize(string appKey)
         {
-            AppKey = appKey;
             IsInitialized = true;
             Console.WriteLine("[ads] initialized " + appKey);
         }
 
         public static void Load(AdType type, string placement, Action<bool> onLoaded)
         {
-            bool ok = IsInitialized && HasFill;
+            bool ok = IsInitialized;
             if (ok) loaded.Add(Key(type, placement));
-            Console.WriteLine("[ads] " + type + " '" + placement + "' " + (ok ? "loaded" : "no fill"));
+            Console.WriteLine("[ads] " + type + " '" + placement + "' " + (ok ? "loaded" : "not loaded: SDK not initialized"));
             if (onLoaded != null) onLoaded(ok);
         }
 
@@ -52,14 +49,6 @@ namespace AdNetwork
             }
             Console.WriteLine("[ads] " + type + " '" + placement + "' closed: " + result);
             if (onClosed != null) onClosed(result);
-        }
-
-        public static void Reset()
-        {
-            loaded.Clear();
-            ShownAds.Clear();
-            HasFill = true;
-            SkipRewarded = false;
         }
 
         private static string Key(AdType type, string placement) { return type + ":" + placement; }

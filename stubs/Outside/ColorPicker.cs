@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 
-public enum ColorValues { R, G, B, A, Hue, Saturation, Value }
+public enum ColorValues { R, G, B, Hue, Saturation, Value }
 
 [Serializable]
 public class ColorChangedEvent : UnityEvent<Color> { }
@@ -17,16 +17,7 @@ public class ColorPicker : MonoBehaviour
     // Announces its starting colour, so listeners added in Awake begin with it.
     void Start() { Changed(); }
 
-    public Color CurrentColor
-    {
-        get { return new Color(r, g, b, a); }
-        set
-        {
-            if (CurrentColor == value) return;
-            r = value.r; g = value.g; b = value.b; a = value.a;
-            FromRgb(); Changed();
-        }
-    }
+    public Color CurrentColor { get { return new Color(r, g, b, a); } }
 
     public float S { get { return s; } }
     public float V { get { return v; } }
@@ -38,7 +29,6 @@ public class ColorPicker : MonoBehaviour
             case ColorValues.R: r = value; FromRgb(); break;
             case ColorValues.G: g = value; FromRgb(); break;
             case ColorValues.B: b = value; FromRgb(); break;
-            case ColorValues.A: a = value; break;
             case ColorValues.Hue: h = value; FromHsv(); break;
             case ColorValues.Saturation: s = value; FromHsv(); break;
             case ColorValues.Value: v = value; FromHsv(); break;

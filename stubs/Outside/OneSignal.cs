@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 public class OSNotificationPayload
 {
-    public string notificationID;
     public string body;
     public Dictionary<string, object> additionalData;
 }
@@ -18,20 +17,17 @@ public class OSNotification
     public OSNotificationPayload payload;
 }
 
-public class OSNotificationOpenedResult
-{
-    public OSNotification notification;
-}
+public class OSNotificationOpenedResult { }
 
 public class OneSignal
 {
-    public enum OSInFocusDisplayOption { None, InAppAlert, Notification }
+    public enum OSInFocusDisplayOption { None, InAppAlert }
     public delegate void NotificationReceived(OSNotification notification);
     public delegate void NotificationOpened(OSNotificationOpenedResult result);
 
     public class UnityBuilder
     {
-        internal string appId, googleProjectNumber;
+        internal string appId;
         internal NotificationReceived received;
         internal NotificationOpened opened;
         internal OSInFocusDisplayOption inFocus = OSInFocusDisplayOption.InAppAlert;
@@ -49,19 +45,18 @@ public class OneSignal
 
     static UnityBuilder started;
     static OSNotification last;
-    static int count;
 
     public static UnityBuilder StartInit(string appId, string googleProjectNumber)
     {
-        return new UnityBuilder { appId = appId, googleProjectNumber = googleProjectNumber };
+        return new UnityBuilder { appId = appId };
     }
 
     // Device feed: a push arrives while the app runs.
-    public static void DeliverNotification(string text, Dictionary<string, object> additionalData = null)
+    public static void DeliverNotification(string text)
     {
         OSNotification n = new OSNotification
         {
-            payload = new OSNotificationPayload { notificationID = "landix-" + (++count), body = text, additionalData = additionalData },
+            payload = new OSNotificationPayload { body = text },
             displayType = started == null ? OSNotification.DisplayType.Notification : (OSNotification.DisplayType)Enum.Parse(typeof(OSNotification.DisplayType), started.inFocus.ToString()),
         };
         last = n;
@@ -75,7 +70,7 @@ public class OneSignal
     {
         if (last == null) { Console.WriteLine("PUSH open: no notification"); return; }
         Console.WriteLine("PUSH opened: " + last.payload.body);
-        if (started != null && started.opened != null) started.opened(new OSNotificationOpenedResult { notification = last });
+        if (started != null && started.opened != null) started.opened(new OSNotificationOpenedResult());
     }
 }
 

@@ -8,15 +8,14 @@ using Landix.Outside;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { }
 
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
     }
@@ -35,8 +34,7 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public ProductType type { get; private set; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
     }
 
     public class Product
@@ -45,7 +43,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public bool availableToPurchase { get; internal set; }
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
@@ -74,7 +71,7 @@ namespace UnityEngine.Purchasing
     {
         internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
         public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { definitions.Add(new ProductDefinition(id, type)); return this; }
+        public ConfigurationBuilder AddProduct(string id, ProductType type) { definitions.Add(new ProductDefinition(id)); return this; }
     }
 
     public static class UnityPurchasing
@@ -106,8 +103,8 @@ namespace UnityEngine.Purchasing
             OutsideFrame.Later(() =>
             {
                 if (!Pay) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
-                product.transactionID = "landix-" + (++transactions);
-                product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+                string transactionID = "landix-" + (++transactions);
+                product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             });
         }
@@ -120,7 +117,7 @@ namespace UnityEngine.Purchasing
 
 namespace UnityEngine.Purchasing.Security
 {
-    public interface IPurchaseReceipt { string productID { get; } string transactionID { get; } DateTime purchaseDate { get; } }
+    public interface IPurchaseReceipt { }
 
     public class IAPSecurityException : Exception { public IAPSecurityException(string message) : base(message) { } }
 

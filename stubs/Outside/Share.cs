@@ -78,7 +78,7 @@ public class MobileNativeRateUs
     static MobileNativeRateUs pending;
 
     readonly string title, message, yes, later, no;
-    string appleId, androidAppUrl;
+    string androidAppUrl;
     public event Action<MNDialogResult> OnComplete;
 
     public MobileNativeRateUs(string title, string message, string yes, string later, string no)
@@ -86,7 +86,7 @@ public class MobileNativeRateUs
         this.title = title; this.message = message; this.yes = yes; this.later = later; this.no = no;
     }
 
-    public void SetAppleId(string id) { appleId = id; }
+    public void SetAppleId(string id) { } // the Android dialog has no use for the Apple id
     public void SetAndroidAppUrl(string url) { androidAppUrl = url; }
 
     public void Start()

@@ -15,8 +15,6 @@ namespace MovementEffects
         static float localTime;
         static bool cleanHooked;
 
-        public static float WaitForSeconds(float waitTime) { return localTime + waitTime; }
-
         public static IEnumerator<float> RunCoroutine(IEnumerator<float> coroutine)
         {
             if (!cleanHooked) { cleanHooked = true; OutsideFrame.Cleared += () => { running.Clear(); localTime = 0f; }; }

@@ -1,7 +1,6 @@
 // Stand-in for UnityMainThreadDispatcher (the community helper the game uses): socket threads queue work with
 // Instance().Enqueue(...); the queue is drained in Update on the main thread.
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using UnityEngine;
 
@@ -39,12 +38,6 @@ public class UnityMainThreadDispatcher : MonoBehaviour
     public void Enqueue(Action action)
     {
         if (action != null) queue.Enqueue(action);
-    }
-
-    public void Enqueue(IEnumerator action)
-    {
-        if (action == null) return;
-        queue.Enqueue(() => Instance().StartCoroutine(action));
     }
 
     private void Awake()

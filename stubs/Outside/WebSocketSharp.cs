@@ -17,23 +17,20 @@ namespace WebSocketSharp
         internal MessageEventArgs(bool isText, byte[] rawData) { IsText = isText; RawData = rawData; }
         public byte[] RawData { get; private set; }
         public bool IsText { get; private set; }
-        public bool IsBinary { get { return !IsText; } }
         public string Data { get { return data ?? (data = IsText ? Encoding.UTF8.GetString(RawData) : "Binary"); } }
     }
 
     public class ErrorEventArgs : EventArgs
     {
-        internal ErrorEventArgs(string message, Exception exception) { Message = message; Exception = exception; }
+        internal ErrorEventArgs(string message) { Message = message; }
         public string Message { get; private set; }
-        public Exception Exception { get; private set; }
     }
 
     public class CloseEventArgs : EventArgs
     {
-        internal CloseEventArgs(ushort code, string reason, bool wasClean) { Code = code; Reason = reason; WasClean = wasClean; }
+        internal CloseEventArgs(ushort code, string reason) { Code = code; Reason = reason; }
         public ushort Code { get; private set; }
         public string Reason { get; private set; }
-        public bool WasClean { get; private set; }
     }
 
     public class WebSocket
@@ -86,11 +83,11 @@ namespace WebSocketSharp
         private async Task Run()
         {
             try { await socket.ConnectAsync(new Uri(HostMap.Map(url)), cancel.Token); }
-            catch (Exception ex)
+            catch (Exception)
             {
                 state = WebSocketState.Closed;
-                if (ownClose == null) Error("An exception has occurred while connecting.", ex);
-                RaiseClose(ownClose ?? new CloseEventArgs(Abnormal, "An exception has occurred while connecting.", false));
+                if (ownClose == null) Error("An exception has occurred while connecting.");
+                RaiseClose(ownClose ?? new CloseEventArgs(Abnormal, "An exception has occurred while connecting."));
                 return;
             }
             lock (gate) { if (ownClose == null) state = WebSocketState.Open; }
@@ -109,7 +106,7 @@ namespace WebSocketSharp
                         lock (gate) state = WebSocketState.Closing;
                         if (socket.State == System.Net.WebSockets.WebSocketState.CloseReceived) await SendClose(code, r.CloseStatusDescription);   // echo it
                         state = WebSocketState.Closed;
-                        RaiseClose(ownClose != null ? new CloseEventArgs(ownClose.Code, ownClose.Reason, true) : new CloseEventArgs(code, r.CloseStatusDescription ?? "", true));
+                        RaiseClose(ownClose ?? new CloseEventArgs(code, r.CloseStatusDescription ?? ""));
                         return;
                     }
                     message.Write(buffer, 0, r.Count);
@@ -123,7 +120,7 @@ namespace WebSocketSharp
             catch (Exception)
             {
                 state = WebSocketState.Closed;
-                RaiseClose(ownClose ?? new CloseEventArgs(Abnormal, "An exception has occurred while receiving.", false));
+                RaiseClose(ownClose ?? new CloseEventArgs(Abnormal, "An exception has occurred while receiving."));
             }
             finally { socket.Dispose(); }
         }
@@ -133,7 +130,7 @@ namespace WebSocketSharp
             lock (gate)
             {
                 if (ownClose != null || state == WebSocketState.Closing || state == WebSocketState.Closed) return loop ?? Task.CompletedTask;
-                ownClose = new CloseEventArgs(code, reason, false);
+                ownClose = new CloseEventArgs(code, reason);
                 if (state == WebSocketState.Connecting)
                 {
                     if (loop == null) state = WebSocketState.Closed; else cancel.Cancel();
@@ -158,14 +155,14 @@ namespace WebSocketSharp
 
         private Task<bool> SendText(string data)
         {
-            if (data == null) { Error("'data' is null.", null); return Task.FromResult(false); }
-            if (state != WebSocketState.Open) { Error("The WebSocket connection isn't open.", null); return Task.FromResult(false); }
+            if (data == null) { Error("'data' is null."); return Task.FromResult(false); }
+            if (state != WebSocketState.Open) { Error("The WebSocket connection isn't open."); return Task.FromResult(false); }
             byte[] bytes = Encoding.UTF8.GetBytes(data);
             return Enqueue(async () =>
             {
-                if (state != WebSocketState.Open) { Error("The WebSocket connection closed before the data was sent.", null); return false; }
+                if (state != WebSocketState.Open) { Error("The WebSocket connection closed before the data was sent."); return false; }
                 try { await socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None); return true; }
-                catch (Exception ex) { Error("An exception has occurred while sending data.", ex); return false; }
+                catch (Exception) { Error("An exception has occurred while sending data."); return false; }
             });
         }
 
@@ -181,13 +178,13 @@ namespace WebSocketSharp
         {
             bool was = inEvent;
             try { inEvent = true; raise(); }
-            catch (Exception ex) { if (what != null) Error("An exception has occurred during " + what + ".", ex); }
+            catch (Exception) { if (what != null) Error("An exception has occurred during " + what + "."); }
             finally { inEvent = was; }
         }
 
-        private void Error(string message, Exception exception)
+        private void Error(string message)
         {
-            Emit(() => { EventHandler<ErrorEventArgs> h = OnError; if (h != null) h(this, new ErrorEventArgs(message, exception)); }, null);
+            Emit(() => { EventHandler<ErrorEventArgs> h = OnError; if (h != null) h(this, new ErrorEventArgs(message)); }, null);
         }
 
         private void RaiseClose(CloseEventArgs e)

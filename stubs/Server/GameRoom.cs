@@ -32,7 +32,6 @@ internal class GameSession : WebSocketBehavior
     protected override void OnOpen() { Task.Delay(100).ContinueWith(t => GameRoom.Opened(this)); }
     protected override void OnMessage(MessageEventArgs e) { if (e.IsText) GameRoom.Message(this, e.Data); }
     protected override void OnClose(CloseEventArgs e) { GameRoom.Closed(this); }
-    protected override void OnError(ErrorEventArgs e) { }
 
     internal void Push(string json)
     {

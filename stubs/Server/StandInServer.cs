@@ -82,7 +82,7 @@ public static class StandInServer
     {
         if (e.Request.Url.AbsolutePath != "/connection") { Reply(e.Response, 404, "text/plain", "not found"); return; }
         string body = ReadBody(e.Request.InputStream);
-        string data = FormField(body, e.Request.ContentType, "data");
+        string data = FormField(body, "data");
         JsonElement request;
         if (data == null || !TryParse(Decrypt(data, OnlineKey), out request))
         {
@@ -132,7 +132,7 @@ public static class StandInServer
     {
         string path = e.Request.Url.AbsolutePath;
         JsonElement request;
-        string data = FormField(ReadBody(e.Request.InputStream), e.Request.ContentType, "data");
+        string data = FormField(ReadBody(e.Request.InputStream), "data");
         if ((path != "/api/ads" && path != "/api/action") || data == null || !TryParse(Decrypt(data, PromoKey), out request))
         {
             Reply(e.Response, path == "/api/ads" || path == "/api/action" ? 400 : 404, "text/plain", "bad request");
@@ -195,32 +195,21 @@ public static class StandInServer
         using (StreamReader reader = new StreamReader(stream, Encoding.UTF8)) return reader.ReadToEnd();
     }
 
-    // Reads one field from a form body (urlencoded as WWWForm sends it, or multipart) or from a JSON object body.
-    internal static string FormField(string body, string contentType, string name)
+    // Reads one field from a form body (urlencoded as WWWForm sends it) or from a JSON object body.
+    internal static string FormField(string body, string name)
     {
         string value = null;
         string trimmed = body.Trim();
         JsonElement json;
         if (trimmed.StartsWith("{") && TryParse(trimmed, out json))
             return Str(json, name);
-        if (contentType != null && contentType.Contains("multipart/form-data"))
+        foreach (string pair in trimmed.Split('&'))
         {
-            int at = body.IndexOf("name=\"" + name + "\"", StringComparison.Ordinal);
-            int start = at < 0 ? -1 : body.IndexOf("\r\n\r\n", at, StringComparison.Ordinal);
-            int end = start < 0 ? -1 : body.IndexOf("\r\n--", start + 4, StringComparison.Ordinal);
-            if (end > start) value = body.Substring(start + 4, end - start - 4);
+            int eq = pair.IndexOf('=');
+            if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
+                value = WebUtility.UrlDecode(pair.Substring(eq + 1));
         }
-        else
-        {
-            foreach (string pair in trimmed.Split('&'))
-            {
-                int eq = pair.IndexOf('=');
-                if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
-                    value = WebUtility.UrlDecode(pair.Substring(eq + 1));
-            }
-        }
-        // The value is Base64, which has no spaces: a '+' left unescaped by the sender decodes to ' '.
-        return value == null ? null : value.Replace(' ', '+');
+        return value;
     }
 
     private static bool TryParse(string text, out JsonElement element)

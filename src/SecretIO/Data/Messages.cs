@@ -55,7 +55,7 @@ namespace SecretIO
         public int y;
     }
 
-    // area: run-length pairs (count, index into map); cells fill row-major, w wide, from (x, y).
+    // area: run-length pairs (count, index into map); cell i of the runs is at (x + i / w, y + i % w).
     [Serializable]
     public class ViewportInfo
     {

@@ -20,14 +20,11 @@ namespace UnityEngine
         internal static readonly List<Component> scripts = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<Coroutine> endOfFrame = new List<Coroutine>();
-        internal static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static Action sceneBuilder;
         internal static bool sceneLoadPending, quiet;
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double nextTick = -1;
-
-        internal sealed class Invocation { public MonoBehaviour owner; public string name; public float at, repeat; public bool cancelled; }
 
         public static IEnumerable<GameObject> AllObjects { get { return objects.FindAll(g => !g.destroyed); } }
         public static void RegisterScene(Action build) { sceneBuilder = build; }
@@ -62,10 +59,8 @@ namespace UnityEngine
             Time.Advance(FrameStep);
             Input.BeginFrame();
             RunStarts();
-            Each(m => m.FixedUpdate);
             Each(m => m.Update);
             StepCoroutines();
-            RunInvokes();
             if (OnUpdate != null)
                 foreach (Action a in OnUpdate.GetInvocationList()) Guard(a);
             RunStarts();
@@ -77,7 +72,6 @@ namespace UnityEngine
             if (sceneLoadPending) LoadScene();
             scripts.RemoveAll(c => c.destroyed);
             coroutines.RemoveAll(c => c.done);
-            invocations.RemoveAll(i => i.cancelled);
             Input.EndFrame();
         }
 
@@ -127,18 +121,6 @@ namespace UnityEngine
             }
         }
 
-        static void RunInvokes()
-        {
-            foreach (var i in invocations.ToArray())
-            {
-                if (i.cancelled || Time.time < i.at) continue;
-                if (!Object.Alive(i.owner)) { i.cancelled = true; continue; }
-                if (i.repeat > 0) i.at += i.repeat; else { i.cancelled = true; i.owner.invokes.Remove(i); }
-                var m = Messages.FindMethod(i.owner.GetType(), i.name, 0);
-                if (m != null) Send(i.owner, m);
-            }
-        }
-
         internal static void Log(Exception e) { if (!quiet) Debug.LogException(e); }
 
         internal static void Send(Component c, MethodInfo m, params object[] args)
@@ -153,12 +135,6 @@ namespace UnityEngine
         {
             c.msgs = Messages.For(c.GetType());
             if (c.msgs.any) scripts.Add(c);
-        }
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (var g in objects) { if (g.tr == t) return i; if (!g.destroyed && g.tr.parentT == null) i++; }
-            return -1;
         }
 
         // Brings each component of the hierarchy in line with its active/enabled state: Awake, OnEnable, OnDisable.
@@ -217,7 +193,7 @@ namespace UnityEngine
                 RefreshComponent(comp);
                 if (comp.awoken && comp.msgs != null && comp.msgs.OnDestroy != null) Send(comp, comp.msgs.OnDestroy);
                 var mb = comp as MonoBehaviour;
-                if (mb != null) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+                if (mb != null) mb.StopAllCoroutines();
                 comp.destroyed = true;
                 if (comp.go != null) comp.go.comps.Remove(comp);
                 return;
@@ -233,7 +209,7 @@ namespace UnityEngine
                 {
                     if (c.awoken && c.msgs != null && c.msgs.OnDestroy != null) Send(c, c.msgs.OnDestroy);
                     var mb = c as MonoBehaviour;
-                    if (mb != null) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+                    if (mb != null) mb.StopAllCoroutines();
                 }
             foreach (var g in all)
             {
@@ -255,7 +231,6 @@ namespace UnityEngine
             sceneLoadPending = false;
             foreach (var g in objects.ToArray()) if (!g.destroyed && g.tr.parentT == null && !g.keep) Kill(g);
             destroyQueue.Clear();
-            Time.timeSinceLevelLoad = 0;
             if (sceneBuilder != null) Guard(sceneBuilder);
         }
 
@@ -268,7 +243,7 @@ namespace UnityEngine
                 foreach (var g in objects.ToArray()) Kill(g);
             }
             finally { quiet = false; }
-            objects.Clear(); scripts.Clear(); coroutines.Clear(); endOfFrame.Clear(); invocations.Clear(); destroyQueue.Clear();
+            objects.Clear(); scripts.Clear(); coroutines.Clear(); endOfFrame.Clear(); destroyQueue.Clear();
             sceneBuilder = null; sceneLoadPending = false; OnUpdate = null;
             FrameCount = 0; nextTick = -1;
             Time.ResetAll();
@@ -282,42 +257,29 @@ namespace UnityEngine
 
     public static class Time
     {
-        static float scale = 1f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get; internal set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
-        public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 
         internal static void Advance(float step)
         {
-            unscaledDeltaTime = step; deltaTime = step * scale;
-            time += deltaTime; unscaledTime += step; realtimeSinceStartup += step; timeSinceLevelLoad += deltaTime;
+            deltaTime = step;
+            time += deltaTime; unscaledTime += step; realtimeSinceStartup += step;
         }
         internal static void ResetAll()
         {
-            scale = 1f; time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
-            fixedDeltaTime = 0.02f;
+            time = deltaTime = unscaledTime = realtimeSinceStartup = 0f;
         }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get { return true; } }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -335,13 +297,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float until = -1f;
@@ -357,14 +312,12 @@ namespace UnityEngine
                 return false;
             }
         }
-        public override void Reset() { until = -1f; }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string method;
         internal bool done;
         internal Func<bool> wait;
         internal int yieldFrame;
@@ -372,7 +325,7 @@ namespace UnityEngine
         readonly List<Coroutine> waiters = new List<Coroutine>();
         static readonly Func<bool> always = () => true;
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!Object.Alive(owner) || !owner.go.activeInHierarchy)
@@ -380,7 +333,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.Alive(owner) ? owner.name : "null") + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, method = method };
+            var c = new Coroutine { owner = owner, routine = routine };
             owner.routines.Add(c);
             Engine.coroutines.Add(c);
             c.Run();
@@ -424,7 +377,7 @@ namespace UnityEngine
         {
             yieldFrame = Engine.FrameCount;
             child = null;
-            if (y == null || y.GetType().IsPrimitive || y is WaitForFixedUpdate) { wait = always; return false; }
+            if (y == null || y.GetType().IsPrimitive) { wait = always; return false; }
             if (y is WaitForEndOfFrame) { Engine.endOfFrame.Add(this); return false; }
             var ws = y as WaitForSeconds;
             if (ws != null) { float t = Time.time + ws.seconds; wait = () => Time.time >= t; return false; }
@@ -455,24 +408,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        internal int index;
-        public int buildIndex { get { return index; } }
-        public string name { get { return "Scene" + index; } }
-        public bool isLoaded { get { return true; } }
-        public bool IsValid() { return true; }
-    }
-
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
-
     public static class SceneManager
     {
-        public static int sceneCount { get { return 1; } }
-        public static Scene GetActiveScene() { return new Scene(); }
         public static void LoadScene(int sceneBuildIndex) { Engine.sceneLoadPending = true; }
-        public static void LoadScene(string sceneName) { Engine.sceneLoadPending = true; }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Engine.sceneLoadPending = true; }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.sceneLoadPending = true; }
     }
 }

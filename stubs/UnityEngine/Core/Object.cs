@@ -36,19 +36,11 @@ namespace UnityEngine
 
         internal Object Copy() { var o = (Object)MemberwiseClone(); o.id = Interlocked.Increment(ref lastId); o.destroyed = false; return o; }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, false, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, false, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, position, rotation); }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { if (Alive(obj)) Engine.QueueDestroy(obj, Time.time + Math.Max(0f, t)); }
+        public static void Destroy(Object obj) { if (Alive(obj)) Engine.QueueDestroy(obj, Time.time); }
         public static void DestroyImmediate(Object obj) { Engine.Kill(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.Kill(obj); }
         public static void DontDestroyOnLoad(Object target)
@@ -78,12 +70,10 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal Transform tr;
         internal bool self = true, keep, dying;
-        int layerValue;
         string tagValue = "Untagged";
 
         [ThreadStatic] internal static GameObject building;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
         public GameObject(string name, params Type[] components)
         {
@@ -109,10 +99,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return self; } }
         public bool activeInHierarchy { get { return self && !dying && (tr == null || tr.parentT == null || tr.parentT.go.activeInHierarchy); } }
-        public bool isStatic { get; set; }
-        public int layer { get { return layerValue; } set { layerValue = value; } }
         public string tag { get { return tagValue; } set { tagValue = value ?? "Untagged"; } }
-        public bool CompareTag(string t) { return tagValue == t; }
         public void SetActive(bool value) { if (self == value || destroyed) return; self = value; Engine.Refresh(this); }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -122,8 +109,10 @@ namespace UnityEngine
             if (t == typeof(Transform)) return tr;
             if (t == typeof(RectTransform)) return tr as RectTransform ?? ToRect();
             foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && !req.IsAbstract && !req.IsInterface && GetComponent(req) == null) AddComponent(req);
+            {
+                var req = rc.m_Type0;
+                if (req != null && !req.IsAbstract && !req.IsInterface && GetComponent(req) == null) AddComponent(req);
+            }
             var c = Make(t);
             comps.Add(c);
             Engine.Track(c);
@@ -146,56 +135,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T && !c.destroyed) return (T)(object)c; return default(T); }
         public Component GetComponent(Type t) { foreach (var c in comps) if (!c.destroyed && t.IsInstanceOfType(c)) return c; return null; }
-        public Component GetComponent(string type) { foreach (var c in comps) if (!c.destroyed && c.GetType().Name == type) return c; return null; }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public T[] GetComponents<T>() { var l = new List<T>(); Collect(l, false, true, false); return l.ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); Collect(results, false, true, false); }
-        public Component[] GetComponents(Type t) { return Array.FindAll(comps.ToArray(), c => !c.destroyed && t.IsInstanceOfType(c)); }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { var l = new List<T>(); Collect(l, true, includeInactive, true); return l.Count > 0 ? l[0] : default(T); }
-        public Component GetComponentInChildren(Type t) { return GetComponentInChildren(t, false); }
-        public Component GetComponentInChildren(Type t, bool includeInactive) { var a = GetComponentsInChildren(t, includeInactive); return a.Length > 0 ? a[0] : null; }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); Collect(l, true, includeInactive, false); return l.ToArray(); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); Collect(results, true, includeInactive, false); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return Array.FindAll(GetComponentsInChildren<Component>(includeInactive), c => t.IsInstanceOfType(c)); }
-        public T GetComponentInParent<T>() { for (var t = tr; t != null; t = t.parentT) { var c = t.go.GetComponent<T>(); if (c != null) return c; } return default(T); }
-        public Component GetComponentInParent(Type type) { for (var t = tr; t != null; t = t.parentT) { var c = t.go.GetComponent(type); if (c != null) return c; } return null; }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var t = tr; t != null; t = t.parentT) if (includeInactive || t.go.activeInHierarchy) t.go.Collect(l, false, true, false);
-            return l.ToArray();
-        }
-
-        bool Collect<T>(List<T> into, bool deep, bool includeInactive, bool first)
-        {
-            if (!includeInactive && !activeInHierarchy) return false;
-            foreach (var c in comps) if (c is T && !c.destroyed) { into.Add((T)(object)c); if (first) return true; }
-            if (deep) foreach (var ch in tr.children.ToArray()) if (ch.go.Collect(into, true, includeInactive, first) && first) return true;
-            return false;
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name == null) return null;
-            var parts = name.Trim('/').Split('/');
-            foreach (var go in Engine.objects.ToArray())
-            {
-                if (go.destroyed || go.objName != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
-                var t = go.tr;
-                int i = parts.Length - 2;
-                for (; i >= 0 && t.parentT != null && t.parentT.go.objName == parts[i]; i--) t = t.parentT;
-                if (i < 0 && (!name.StartsWith("/") || t.parentT == null)) return go;
-            }
-            return null;
-        }
-        public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.objects.FindAll(g => !g.destroyed && g.activeInHierarchy && g.tagValue == tag).ToArray();
-        }
     }
 
     public class Component : Object
@@ -206,24 +145,7 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go != null ? go.tr : null; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.CompareTag(t); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return go.GetComponent(t); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return go.TryGetComponent(out component); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { go.GetComponents(results); }
-        public Component[] GetComponents(Type t) { return go.GetComponents(t); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
-        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { go.GetComponentsInChildren(includeInactive, results); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public Component GetComponentInParent(Type t) { return go.GetComponentInParent(t); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -236,41 +158,17 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal List<Coroutine> routines = new List<Coroutine>();
-        internal List<Engine.Invocation> invokes = new List<Engine.Invocation>();
 
-        public bool useGUILayout { get; set; } = true;
         public static void print(object message) { Debug.Log(message); }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Messages.FindMethod(GetType(), methodName, value == null ? 0 : 1) ?? Messages.FindMethod(GetType(), methodName, 1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return Coroutine.Start(this, (IEnumerator)m.Invoke(this, args), methodName);
-        }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in routines.ToArray()) if (c.routine == routine) c.Stop(); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(string methodName) { foreach (var c in routines.ToArray()) if (c.method == methodName) c.Stop(); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
         public void StopAllCoroutines() { foreach (var c in routines.ToArray()) c.Stop(); routines.Clear(); }
-
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            var inv = new Engine.Invocation { owner = this, name = methodName, at = Time.time + time, repeat = repeatRate };
-            invokes.Add(inv); Engine.invocations.Add(inv);
-        }
-        public void CancelInvoke() { foreach (var i in invokes) i.cancelled = true; invokes.Clear(); }
-        public void CancelInvoke(string methodName) { foreach (var i in invokes) if (i.name == methodName) i.cancelled = true; invokes.RemoveAll(i => i.cancelled); }
-        public bool IsInvoking() { return invokes.Exists(i => !i.cancelled); }
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => !i.cancelled && i.name == methodName); }
     }
 
     // Per-type message methods found by reflection (any visibility, declared on the type or its bases).
     internal sealed class Messages
     {
-        public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnGUI, Pause, Focus, Quit;
+        public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnGUI, Pause, Quit;
         public bool any;
         static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
 
@@ -283,9 +181,9 @@ namespace UnityEngine
                 m = new Messages
                 {
                     Awake = FindMethod(t, "Awake", 0), OnEnable = FindMethod(t, "OnEnable", 0), Start = FindMethod(t, "Start", 0),
-                    Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0), FixedUpdate = FindMethod(t, "FixedUpdate", 0),
+                    Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0),
                     OnDisable = FindMethod(t, "OnDisable", 0), OnDestroy = FindMethod(t, "OnDestroy", 0), OnGUI = FindMethod(t, "OnGUI", 0),
-                    Pause = FindMethod(t, "OnApplicationPause", 1), Focus = FindMethod(t, "OnApplicationFocus", 1), Quit = FindMethod(t, "OnApplicationQuit", 0),
+                    Pause = FindMethod(t, "OnApplicationPause", 1), Quit = FindMethod(t, "OnApplicationQuit", 0),
                 };
                 m.any = typeof(MonoBehaviour).IsAssignableFrom(t) || m.Awake != null || m.Update != null || m.OnEnable != null || m.Start != null;
                 cache[t] = m;
@@ -308,7 +206,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
         static readonly HashSet<Type> core = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(GameObject) };
 
-        public static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        public static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original is Component ? ((Component)original).go : null);
@@ -322,7 +220,7 @@ namespace UnityEngine
             var src = srcGo.tr;
             if (parent != null) { parent.children.Add(rt); rt.parentT = parent; }
             if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot.Value; }
-            else if (parent == null || worldStays) { rt.position = src.position; rt.rotation = src.rotation; }
+            else if (parent == null) { rt.position = src.position; rt.rotation = src.rotation; }
             foreach (var go in made) foreach (var c in go.comps) Engine.Track(c);
             Engine.Refresh(root);
             return (Object)map[original];
@@ -331,7 +229,7 @@ namespace UnityEngine
         static GameObject Tree(GameObject src, Dictionary<object, object> map, List<GameObject> made)
         {
             var go = new GameObject(true);
-            go.name = src.name; go.tag = src.tag; go.layer = src.layer; go.self = src.self;
+            go.name = src.name; go.tag = src.tag; go.self = src.self;
             map[src] = go; made.Add(go);
             foreach (var c in src.comps)
             {
@@ -339,7 +237,7 @@ namespace UnityEngine
                 var cc = (Component)c.Copy();
                 cc.go = go; cc.awoken = cc.started = cc.enabledCalled = cc.dying = false;
                 var mb = cc as MonoBehaviour;
-                if (mb != null) { mb.routines = new List<Coroutine>(); mb.invokes = new List<Engine.Invocation>(); }
+                if (mb != null) mb.routines = new List<Coroutine>();
                 if (c == src.tr) { go.tr = (Transform)cc; go.tr.children = new List<Transform>(); go.tr.parentT = null; }
                 go.comps.Add(cc);
                 map[c] = cc;

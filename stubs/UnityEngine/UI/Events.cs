@@ -7,16 +7,12 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
         protected List<Delegate> listeners = new List<Delegate>();
 
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
-        protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public int ListenerCount { get { return listeners.Count; } }
 
         // Called by Object.Instantiate through reflection: the copy keeps the listeners but owns its list.
         public object CloneForInstantiate()
@@ -26,7 +22,7 @@ namespace UnityEngine.Events
             return copy;
         }
 
-        // A snapshot, so listeners may add or remove listeners while the event runs (as in Unity).
+        // A snapshot, so listeners may add listeners while the event runs (as in Unity).
         protected Delegate[] Snapshot() { return listeners.ToArray(); }
     }
 
@@ -34,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke()
         {
             foreach (var d in Snapshot()) ((UnityAction)d)();
@@ -45,21 +40,9 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0)
         {
             foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (var d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);
         }
     }
 }

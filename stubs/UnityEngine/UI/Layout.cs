@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI layout (UnityEngine.UI LayoutGroup, GridLayoutGroup, LayoutRebuilder):
+// Stand-in for the Unity engine's UI layout (UnityEngine.UI LayoutGroup, GridLayoutGroup):
 // a grid places its active children in cells (upper-left start) each LateUpdate, setting their RectTransforms.
 using System;
 using System.Collections.Generic;
@@ -22,26 +22,21 @@ namespace UnityEngine.UI
         }
 
         public abstract void SetLayoutHorizontal();
-        public virtual void SetLayoutVertical() { }
 
-        protected virtual void LateUpdate() { SetLayoutHorizontal(); SetLayoutVertical(); }
+        protected virtual void LateUpdate() { SetLayoutHorizontal(); }
     }
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Constraint { Flexible, FixedRowCount }
 
         [SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
         [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
         [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
         [SerializeField] protected int m_ConstraintCount = 2;
 
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
         public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Math.Max(1, value); } }
 
@@ -50,20 +45,16 @@ namespace UnityEngine.UI
             var children = ActiveChildren();
             int n = children.Count;
             if (n == 0) return;
-            int cols, rows;
-            if (m_Constraint == Constraint.FixedColumnCount) { cols = m_ConstraintCount; rows = (n + cols - 1) / cols; }
-            else if (m_Constraint == Constraint.FixedRowCount) { rows = m_ConstraintCount; cols = (n + rows - 1) / rows; }
+            int cols;
+            if (m_Constraint == Constraint.FixedRowCount) { int rows = m_ConstraintCount; cols = (n + rows - 1) / rows; }
             else
             {
                 float width = rectTransform != null ? rectTransform.rect.width : 0f;
                 cols = Math.Max(1, (int)Math.Floor((width + m_Spacing.x + 0.001f) / (m_CellSize.x + m_Spacing.x)));
-                rows = (n + cols - 1) / cols;
             }
             for (int i = 0; i < n; i++)
             {
-                int col, row;
-                if (m_StartAxis == Axis.Horizontal) { col = i % cols; row = i / cols; }
-                else { row = i % rows; col = i / rows; }
+                int col = i % cols, row = i / cols;
                 var child = children[i];
                 Vector2 pivot = child.pivot;
                 child.anchorMin = new Vector2(0f, 1f);
@@ -73,15 +64,6 @@ namespace UnityEngine.UI
                     col * (m_CellSize.x + m_Spacing.x) + pivot.x * m_CellSize.x,
                     -(row * (m_CellSize.y + m_Spacing.y) + (1f - pivot.y) * m_CellSize.y));
             }
-        }
-    }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null) return;
-            foreach (var g in layoutRoot.GetComponents<LayoutGroup>()) { g.SetLayoutHorizontal(); g.SetLayoutVertical(); }
         }
     }
 }

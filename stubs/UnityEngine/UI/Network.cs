@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -83,22 +82,17 @@ namespace UnityEngine.Networking
         { Timeout = Timeout.InfiniteTimeSpan };
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] bytes = new byte[0];
-        public byte[] data { get { return bytes; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public bool isDone { get; internal set; }
-        public void Dispose() { }
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
-        public void Dispose() { }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -112,39 +106,26 @@ namespace UnityEngine.Networking
         public override bool isDone { get { return webRequest.isDone; } }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
-        public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
 
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         private CancellationTokenSource cts;
         private volatile bool done;
-        private bool aborted;
 
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone { get { return done; } }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError { get { return responseCode >= 400; } }
         public bool isError { get { return isNetworkError; } }
         public bool isModifiable { get { return cts == null; } }
-        public ulong downloadedBytes { get { return downloadHandler != null ? (ulong)downloadHandler.data.Length : 0UL; } }
-        public Dictionary<string, string> ResponseHeaders { get; private set; }
 
-        public UnityWebRequest() { method = kHttpVerbGET; }
-        public UnityWebRequest(string url) : this() { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
-        }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
@@ -161,14 +142,6 @@ namespace UnityEngine.Networking
             headers[name] = value;
         }
 
-        public string GetRequestHeader(string name) { string v; return headers.TryGetValue(name, out v) ? v : null; }
-
-        public string GetResponseHeader(string name)
-        {
-            string v;
-            return ResponseHeaders != null && ResponseHeaders.TryGetValue(name.ToUpperInvariant(), out v) ? v : null;
-        }
-
         public AsyncOperation Send() { return SendWebRequest(); }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -176,46 +149,27 @@ namespace UnityEngine.Networking
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
             if (cts != null) return op;
             cts = new CancellationTokenSource();
-            if (timeout > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeout));
             byte[] body = uploadHandler != null ? uploadHandler.data : null;
-            string contentType = uploadHandler != null ? uploadHandler.contentType : null;
             var hdrs = new Dictionary<string, string>(headers);
             string target = HostMap.Map(url);
-            string verb = method ?? kHttpVerbGET;
             var token = cts.Token;
             Task.Run(async () =>
             {
                 try
                 {
-                    var result = await Http.Send(target, verb, body, contentType, hdrs, token);
+                    var result = await Http.Send(target, method, body, hdrs, token);
                     responseCode = result.Status;
-                    ResponseHeaders = result.Headers;
                     if (downloadHandler != null) downloadHandler.bytes = result.Body;
                     if (result.Status >= 400) error = "HTTP/1.1 " + result.Status + " " + result.Reason;
                 }
                 catch (Exception e)
                 {
                     isNetworkError = true;
-                    error = aborted ? "Request aborted" : token.IsCancellationRequested ? "Request timeout" : Http.Describe(e);
+                    error = Http.Describe(e);
                 }
-                if (downloadHandler != null) downloadHandler.isDone = true;
                 done = true;
             });
             return op;
-        }
-
-        public void Abort()
-        {
-            if (cts == null || done) return;
-            aborted = true;
-            cts.Cancel();
-        }
-
-        public void Dispose()
-        {
-            Abort();
-            if (downloadHandler != null) downloadHandler.Dispose();
-            if (uploadHandler != null) uploadHandler.Dispose();
         }
     }
 
@@ -226,10 +180,9 @@ namespace UnityEngine.Networking
             public int Status;
             public string Reason;
             public byte[] Body;
-            public Dictionary<string, string> Headers;
         }
 
-        internal static async Task<Result> Send(string url, string method, byte[] body, string contentType,
+        internal static async Task<Result> Send(string url, string method, byte[] body,
             Dictionary<string, string> headers, CancellationToken token)
         {
             using (var msg = new HttpRequestMessage(new HttpMethod(method), url))
@@ -237,7 +190,7 @@ namespace UnityEngine.Networking
                 if (body != null)
                 {
                     msg.Content = new ByteArrayContent(body);
-                    msg.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType ?? "application/x-www-form-urlencoded");
+                    msg.Content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
                 }
                 foreach (var h in headers)
                 {
@@ -252,9 +205,6 @@ namespace UnityEngine.Networking
                 {
                     var r = new Result { Status = (int)resp.StatusCode, Reason = resp.ReasonPhrase ?? resp.StatusCode.ToString() };
                     r.Body = await resp.Content.ReadAsByteArrayAsync(token);
-                    r.Headers = new Dictionary<string, string>();
-                    foreach (var h in resp.Headers.Concat(resp.Content.Headers)) r.Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    r.Headers["STATUS"] = "HTTP/" + resp.Version.ToString(2) + " " + r.Status + " " + r.Reason;
                     return r;
                 }
             }
@@ -276,7 +226,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
         public void AddField(string fieldName, string value, Encoding e) { fields.Add(new KeyValuePair<string, byte[]>(fieldName, e.GetBytes(value ?? ""))); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         // As in Unity, a fresh dictionary each time: changing it does not change what is sent.
         public Dictionary<string, string> headers
@@ -326,9 +275,6 @@ namespace UnityEngine
         private volatile bool done;
         private byte[] body = new byte[0];
         private string err;
-        private Dictionary<string, string> respHeaders = new Dictionary<string, string>();
-
-        public string url { get; private set; }
 
         public WWW(string url) { Start(url, "GET", null, new Dictionary<string, string>()); }
 
@@ -337,14 +283,8 @@ namespace UnityEngine
             Start(url, postData != null ? "POST" : "GET", postData, headers ?? new Dictionary<string, string>());
         }
 
-        public WWW(string url, WWWForm form)
-        {
-            Start(url, "POST", form.data, form.headers);
-        }
-
         private void Start(string url, string method, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var hdrs = new Dictionary<string, string>(headers);
             string target = HostMap.Map(url);
             var token = cts.Token;
@@ -352,9 +292,8 @@ namespace UnityEngine
             {
                 try
                 {
-                    var r = await Http.Send(target, method, postData, null, hdrs, token);
+                    var r = await Http.Send(target, method, postData, hdrs, token);
                     body = r.Body;
-                    respHeaders = r.Headers;
                     if (r.Status >= 400) err = r.Status + " " + r.Reason;
                 }
                 catch (Exception e) { err = token.IsCancellationRequested ? "Request aborted" : Http.Describe(e); }
@@ -365,10 +304,7 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
         public string error { get { return done ? err : null; } }
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
-        public Dictionary<string, string> responseHeaders { get { return done ? respHeaders : new Dictionary<string, string>(); } }
-        public float progress { get { return done ? 1f : 0f; } }
 
         // A new texture from the downloaded image each time; null when the bytes are not an image.
         public Texture2D texture
@@ -389,13 +325,11 @@ namespace UnityEngine
         private volatile bool done;
         private int ms = -1;
 
-        public string ip { get; private set; }
         public bool isDone { get { return done; } }
         public int time { get { return done ? ms : -1; } }
 
         public Ping(string address)
         {
-            ip = address;
             string target = HostMap.MapHost(address);
             Task.Run(async () =>
             {
@@ -411,7 +345,5 @@ namespace UnityEngine
                 done = true;
             });
         }
-
-        public void DestroyPing() { }
     }
 }
