@@ -2,7 +2,6 @@
 // pixel (0,0) at the bottom left as in Unity), Sprite, RenderTexture (a pixel buffer), Graphics and GL (draw into a RenderTexture only).
 using System;
 using System.IO;
-using System.Collections.Generic;
 using StbImageSharp;
 using StbImageWriteSharp;
 using ReadComponents = StbImageSharp.ColorComponents;
@@ -10,14 +9,8 @@ using WriteComponents = StbImageWriteSharp.ColorComponents;
 
 namespace UnityEngine
 {
-    public enum TextureFormat
-    {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12,
-        RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
-        R8 = 63, RG16 = 62, ETC_RGB4 = 34, ETC2_RGB = 45, ETC2_RGBA8 = 47
-    }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
 
     public class Texture : Object
     {
@@ -25,26 +18,19 @@ namespace UnityEngine
         public virtual int width { get { return w; } set { w = value; } }
         public virtual int height { get { return h; } set { h = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public virtual bool isReadable => false;
     }
 
     public class Texture2D : Texture
     {
         int w, h;
         Color32[] px;
-        bool mipChain;
         public TextureFormat format { get; private set; }
-        public int applyCount { get; private set; }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must not be negative");
-            format = textureFormat; this.mipChain = mipChain;
+            format = textureFormat;
             Alloc(width, height);
         }
 
@@ -56,34 +42,21 @@ namespace UnityEngine
             for (int i = 0; i < px.Length; i++) px[i] = c;
         }
 
-        bool HasAlpha => format != TextureFormat.RGB24 && format != TextureFormat.RGB565 && format != TextureFormat.DXT1
-            && format != TextureFormat.ETC_RGB4 && format != TextureFormat.ETC2_RGB && format != TextureFormat.R8 && format != TextureFormat.R16
-            && format != TextureFormat.RHalf && format != TextureFormat.RFloat && format != TextureFormat.RG16 && format != TextureFormat.RGHalf && format != TextureFormat.RGFloat;
+        bool HasAlpha => format != TextureFormat.RGB24;
 
         public override int width { get { return w; } set { throw new NotSupportedException("Texture2D.width cannot be set; use Resize"); } }
         public override int height { get { return h; } set { throw new NotSupportedException("Texture2D.height cannot be set; use Resize"); } }
-        public override bool isReadable => true;
-        public int mipmapCount { get { if (!mipChain) return 1; int n = 1, m = Math.Max(w, h); while (m > 1) { m >>= 1; n++; } return n; } }
 
         Color32 Store(Color32 c) { if (!HasAlpha) c.a = 255; return c; }
 
+        // Coordinates outside the texture repeat it (Unity's default wrap mode).
         int Wrap(int v, int size)
         {
             if (size <= 0) return 0;
-            switch (wrapMode)
-            {
-                case TextureWrapMode.Repeat: v %= size; return v < 0 ? v + size : v;
-                case TextureWrapMode.Mirror:
-                    {
-                        int p = size * 2; v %= p; if (v < 0) v += p;
-                        return v < size ? v : p - 1 - v;
-                    }
-                default: return v < 0 ? 0 : v >= size ? size - 1 : v;
-            }
+            v %= size; return v < 0 ? v + size : v;
         }
 
         public Color GetPixel(int x, int y) => GetPixel32(x, y);
-        public Color GetPixel(int x, int y, int mipLevel) => GetPixel32(x, y);
         Color32 GetPixel32(int x, int y) => w == 0 || h == 0 ? new Color32(0, 0, 0, 0) : px[Wrap(y, h) * w + Wrap(x, w)];
 
         public Color GetPixelBilinear(float u, float v)
@@ -102,7 +75,6 @@ namespace UnityEngine
             if (x < 0 || y < 0 || x >= w || y >= h) return;
             px[y * w + x] = Store(color);
         }
-        public void SetPixel(int x, int y, Color color, int mipLevel) => SetPixel(x, y, color);
 
         void CheckBlock(int x, int y, int bw, int bh)
         {
@@ -111,8 +83,6 @@ namespace UnityEngine
         }
 
         public Color[] GetPixels() => GetPixels(0, 0, w, h);
-        public Color[] GetPixels(int miplevel) => GetPixels();
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel) => GetPixels(x, y, blockWidth, blockHeight);
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             CheckBlock(x, y, blockWidth, blockHeight);
@@ -123,8 +93,6 @@ namespace UnityEngine
         }
 
         public void SetPixels(Color[] colors) => SetPixels(0, 0, w, h, colors);
-        public void SetPixels(Color[] colors, int miplevel) => SetPixels(colors);
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) => SetPixels(x, y, blockWidth, blockHeight, colors);
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
             if (colors == null) throw new ArgumentNullException(nameof(colors));
@@ -135,10 +103,7 @@ namespace UnityEngine
         }
 
         public Color32[] GetPixels32() => (Color32[])px.Clone();
-        public Color32[] GetPixels32(int miplevel) => GetPixels32();
         public void SetPixels32(Color32[] colors) => SetPixels32(0, 0, w, h, colors);
-        public void SetPixels32(Color32[] colors, int miplevel) => SetPixels32(colors);
-        public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors, int miplevel) => SetPixels32(x, y, blockWidth, blockHeight, colors);
         public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
         {
             if (colors == null) throw new ArgumentNullException(nameof(colors));
@@ -148,12 +113,11 @@ namespace UnityEngine
                 for (int i = 0; i < blockWidth; i++) px[(y + j) * w + x + i] = Store(colors[j * blockWidth + i]);
         }
 
-        public void Apply() => applyCount++;
-        public void Apply(bool updateMipmaps) => applyCount++;
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) => applyCount++;
+        // The pixels are used as they are set; there is no GPU copy to upload.
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
 
         public bool Resize(int width, int height) { Alloc(width, height); return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; mipChain = hasMipMap; Alloc(width, height); return true; }
 
         public byte[] EncodeToPNG()
         {
@@ -182,8 +146,7 @@ namespace UnityEngine
             return data;
         }
 
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             ImageResult img;
@@ -199,7 +162,6 @@ namespace UnityEngine
                     int o = ((h - 1 - y) * w + x) * 4;
                     px[y * w + x] = Store(new Color32(img.Data[o], img.Data[o + 1], img.Data[o + 2], img.Data[o + 3]));
                 }
-            applyCount++;
             return true;
         }
 
@@ -235,29 +197,9 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
-        public Vector2 textureRectOffset => Vector2.zero;
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
-        public Texture2D associatedAlphaSplitTexture => null;
-        public bool packed => false;
 
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = rect.size / pixelsPerUnit;
-                Vector2 c = new Vector2(rect.width / 2f - pivot.x, rect.height / 2f - pivot.y) / pixelsPerUnit;
-                return new Bounds(c, new Vector3(size.x, size.y, 0f));
-            }
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             if (texture == null) throw new ArgumentNullException(nameof(texture));
             if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
@@ -265,60 +207,39 @@ namespace UnityEngine
                 Debug.LogError("Could not create sprite (" + rect + " is outside the " + texture.width + "x" + texture.height + " texture).");
                 return null;
             }
-            return new Sprite
-            {
-                texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit <= 0 ? 100f : pixelsPerUnit, border = border,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height)
-            };
+            return new Sprite { texture = texture, rect = rect };
         }
     }
-
-    public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
     public class RenderTexture : Texture
     {
         static RenderTexture active_;
         static int activeFrame = -1;
         internal Color32[] Pixels;
-        bool created;
 
         public RenderTexture(int width, int height, int depth)
         {
-            base.width = width; base.height = height; this.depth = depth;
+            base.width = width; base.height = height;
             Pixels = new Color32[width * height];
         }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; } = RenderTextureFormat.ARGB32;
-        public override int width { get { return base.width; } set { base.width = value; Pixels = new Color32[value * height]; } }
-        public override int height { get { return base.height; } set { base.height = value; Pixels = new Color32[width * value]; } }
 
         public static RenderTexture active { get { return active_; } set { active_ = value; activeFrame = Engine.FrameCount; } }
         // The cameras draw to the screen again each frame, so a target only stays current within the frame it was set.
         internal static RenderTexture Current => activeFrame == Engine.FrameCount && active_ != null ? active_ : null;
 
-        public bool Create() { created = true; return true; }
-        public bool IsCreated() => created;
-        public void Release() { created = false; }
-
         internal void Fill(Color c) { Color32 v = c; for (int i = 0; i < Pixels.Length; i++) Pixels[i] = v; }
     }
-
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, RGB565 = 4, R8 = 16 }
 
     public static class GL
     {
         internal static float left, right, bottom, top;
         internal static bool custom;
 
-        public static void LoadPixelMatrix() { custom = false; }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top)
         {
             GL.left = left; GL.right = right; GL.bottom = bottom; GL.top = top; custom = true;
         }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) => Clear(clearDepth, clearColor, backgroundColor, 1f);
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth)
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
         {
             var rt = RenderTexture.Current;
             if (clearColor && rt != null) rt.Fill(backgroundColor);
@@ -329,8 +250,7 @@ namespace UnityEngine
     {
         public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
 
-        public static void DrawTexture(Rect screenRect, Texture texture) => DrawTexture(screenRect, texture, null);
-        public static void DrawTexture(Rect screenRect, Texture texture, Material mat)
+        public static void DrawTexture(Rect screenRect, Texture texture)
         {
             var rt = RenderTexture.Current;
             var src = texture as Texture2D;
