@@ -9,6 +9,9 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        // The code's fixed server addresses go to the stand-in server on this machine unless LANDIX_HOSTS says otherwise.
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LANDIX_HOSTS")))
+            Environment.SetEnvironmentVariable("LANDIX_HOSTS", "203.0.113.10:9000=127.0.0.1:9000,203.0.113.10:80=127.0.0.1:9080");
         // A landscape phone, as the game's canvas (1920x1080 reference) is laid out for.
         Device.SetScreen(1920, 1080, 420);
         Screen.orientation = ScreenOrientation.LandscapeLeft;

@@ -360,7 +360,7 @@ public class MainMenuController : UIScreen
 
             multiplayerToggle.interactable = true;
         }
-        else if (ScoreManager.instance.Highscore < Values.instance.MinimumScoreForOnline)
+        else if (ScoreManager.instance.Highscore <= Values.instance.MinimumScoreForOnline)
         {
             PopupController.instance.OpenPopup(PopupType.WaitForOnline);
             SetOnlineStatus(false);

@@ -29,6 +29,7 @@ public class NotificationHandler : MonoBehaviour
 		print("displayType: " + notification.displayType);
 
 		extraMessage = "Notification received with text: " + message;
+		SecretIO.NotificationSystem.instance.AddNotification(extraMessage);
 
 		Dictionary<string, object> additionalData = payload.additionalData;
 		if (additionalData == null) 

@@ -42,23 +42,21 @@ public class AppLifeTests : SceneTest
     public void NotificationIsReceivedAndItsOpeningReportedAndBannersQueue()
     {
         lock (GameAnalytics.DesignEvents) GameAnalytics.DesignEvents.Clear();
-        string output = Do("notify Double points tonight");
+        string output = Do("notify Double points tonight", "notify second");
         Assert.Contains("HandleNotificationReceived: Double points tonight", output);
         Assert.Contains("ApplicationOpenedWithNotification", GameAnalytics.DesignEvents);
 
         NotificationSystem banner = NotificationSystem.instance;
-        banner.AddNotification("first");
-        banner.AddNotification("second");
         Engine.Run(0.5f);
-        Assert.Equal("first", banner.notificationText.text);
+        Assert.Contains("NotificationText: Notification received with text: Double points tonight", Do("show"));
         Assert.Equal(0f, banner.notificationView.anchoredPosition.y);
         Engine.Run(2f);
-        Assert.Equal("second", banner.notificationText.text);
+        Assert.Equal("Notification received with text: second", banner.notificationText.text);
         Engine.Run(2f);
         Assert.Equal(150f, banner.notificationView.anchoredPosition.y);
-        banner.AddNotification("third");
+        Do("notify third");
         Engine.Run(0.5f);
-        Assert.Equal("third", banner.notificationText.text);
+        Assert.Equal("Notification received with text: third", banner.notificationText.text);
     }
 
     [Fact]

@@ -104,12 +104,15 @@ public class OnlineTests : SceneTest
     }
 
     [Fact]
-    public void OnlineStaysLockedBelowTheMinimumScore()
+    public void OnlineStaysLockedUpToTheMinimumScore()
     {
+        ScoreManager.instance.LastScore = Values.instance.MinimumScoreForOnline;
+        Launch();
         MainMenuController menu = Object.FindObjectOfType<MainMenuController>();
         Do("toggle MultiplayerToggle on");
         Assert.Equal(PopupType.WaitForOnline, PopupController.instance.CurrentPopupType);
         Assert.False(menu.multiplayerToggle.isOn);
+        Assert.True(menu.multiplayerToggle.interactable);
         Assert.Equal(GameType.Single, Values.instance.GameType);
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using SecretIO;
 using UnityEngine;
 using Xunit;
@@ -188,6 +189,40 @@ public class RoundTests : SceneTest
         Assert.Equal(0, Cells(100 + b));
         Assert.Null(Grid.Units[b - 1]);
         Assert.Equal(1, ai[0].killCount);
+    }
+
+    [Fact]
+    public void CameraStaysZoomedOutAboveTheLastStep()
+    {
+        Unit[] ai = FrozenRound();
+        // Scores are counted when a unit dies: the player's land, above the last step, is counted with that.
+        for (int x = 1; x < 61; x++)
+            for (int y = 1; y < 61; y++) Cell(x, y, 100 + Values.instance.playerId);
+        Grid.DeathList.Insert(0, ai[0].Id);
+        Engine.Run(2f);
+        Assert.Equal(3600, ScoreManager.instance.LastScore);
+        Assert.Equal(Values.instance.MaximumCameraSize, Camera.main.orthographicSize, 3);
+    }
+
+    [Fact]
+    public void AIFindsThePlayersTrailOnEachCellOfItsRings()
+    {
+        Unit ai = FrozenRound()[0];
+        const BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+        GridPosition at = (GridPosition)typeof(Unit).GetField("gridPosition", hidden).GetValue(ai);
+        MethodInfo checkAround = typeof(AI).GetMethod("CheckAround", hidden);
+        LandixScene.Set(ai, "actionRange", 2);
+        foreach (GridPosition offset in new[] { new GridPosition(-1, 1), new GridPosition(2, -2), new GridPosition(0, -2) })
+        {
+            GridCell trail = Cell(at.X + offset.X, at.Y + offset.Y, 200 + Values.instance.playerId);
+            object[] found = { null };
+            Assert.True((bool)checkAround.Invoke(ai, found), "missed " + offset.X + "," + offset.Y);
+            Assert.Equal(trail.position, (GridPosition)found[0]);
+            trail.CellStatus = (int)CellStatus.Free;
+        }
+        // Beyond actionRange: not found.
+        Cell(at.X + 2, at.Y - 4, 200 + Values.instance.playerId);
+        Assert.False((bool)checkAround.Invoke(ai, new object[] { null }));
     }
 
     [Fact]

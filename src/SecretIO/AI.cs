@@ -493,7 +493,7 @@ namespace SecretIO
 
                 for (int j = 0; j < 2 * i + 1; ++j)
                 {
-                    movingPos = movingPos + new GridPosition(0, j);//right
+                    movingPos = movingPos + new GridPosition(0, j == 0 ? 0 : 1);//right
                     if (CheckEnemy(gridCells, movingPos, out pos))
                     {
                         return true;
@@ -502,16 +502,16 @@ namespace SecretIO
 
                 for (int j = 0; j < 2 * i; ++j)
                 {
-                    movingPos = movingPos + new GridPosition(j + 1, 0);//down
+                    movingPos = movingPos + new GridPosition(1, 0);//down
                     if (CheckEnemy(gridCells, movingPos, out pos))
                     {
                         return true;
                     }
                 }
 
-                for (int j = 0; j < 2 * i + 1; ++j)
+                for (int j = 0; j < 2 * i; ++j)
                 {
-                    movingPos = movingPos + new GridPosition(0, -(j + 1));//left
+                    movingPos = movingPos + new GridPosition(0, -1);//left
                     if (CheckEnemy(gridCells, movingPos, out pos))
                     {
                         return true;
@@ -520,7 +520,7 @@ namespace SecretIO
 
                 for (int j = 0; j < 2 * i - 1; ++j)
                 {
-                    movingPos = movingPos + new GridPosition(-(j + 1), 0);//up
+                    movingPos = movingPos + new GridPosition(-1, 0);//up
                     if (CheckEnemy(gridCells, movingPos, out pos))
                     {
                         return true;

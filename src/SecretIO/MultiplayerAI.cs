@@ -523,7 +523,7 @@ public class MultiplayerAI : MonoBehaviour {
 			GridPosition movingPosition = gridPosition - new GridPosition (number, number);
 
 			for (int m = 0; m < (number * 2) + 1; m++) {
-				movingPosition += new GridPosition (0, m);
+				movingPosition += new GridPosition (0, m == 0 ? 0 : 1);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
 					return true;
@@ -531,15 +531,15 @@ public class MultiplayerAI : MonoBehaviour {
 			}
 
 			for (int m = 0; m < (number * 2); m++) {
-				movingPosition += new GridPosition (m + 1, 0);
+				movingPosition += new GridPosition (1, 0);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
 					return true;
 				}
 			}
 
-			for (int m = 0; m < (number * 2) + 1; m++) {
-				movingPosition += new GridPosition (0, -(m + 1));
+			for (int m = 0; m < (number * 2); m++) {
+				movingPosition += new GridPosition (0, -1);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
 					return true;
@@ -547,7 +547,7 @@ public class MultiplayerAI : MonoBehaviour {
 			}
 
 			for (int m = 0; m < (number * 2) - 1; m++) {
-				movingPosition += new GridPosition (-(m + 1), 0);
+				movingPosition += new GridPosition (-1, 0);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
 					return true;

@@ -225,7 +225,7 @@ namespace SecretIO
         {
             #region camera size algorithm
 
-            float size = Values.instance.MinimumCameraSize;
+            float size = Values.instance.MaximumCameraSize;
             float[] camValues = Values.instance.CameraResizeValues;
             float sizeMultiplier = (Values.instance.MaximumCameraSize - Values.instance.MinimumCameraSize) / camValues.Length;
             for (int i = 0; i < camValues.Length; i++)
