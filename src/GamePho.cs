@@ -8,13 +8,17 @@ public static class GamePhoDebug
     public static void Log(object message)
     {
         if (enabled)
+        {
             Debug.Log(message);
+        }
     }
 
     public static void LogError(object message)
     {
         if (enabled)
+        {
             Debug.LogError(message);
+        }
     }
 }
 

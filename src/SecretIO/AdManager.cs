@@ -30,7 +30,9 @@ namespace SecretIO
         private void Awake()
         {
             if (instance == null)
+            {
                 instance = this;
+            }
             else if (instance != this)
             {
                 Destroy(gameObject);
@@ -38,9 +40,13 @@ namespace SecretIO
             }
 
             if (!Ads.IsInitialized)
+            {
                 Ads.Initialize(appKey);
+            }
             if (!NoAds)
+            {
                 InterstitialFetch();
+            }
             IncentivizedAdFetch(IncentivizedAdType.BiggerBase);
         }
 
@@ -49,7 +55,9 @@ namespace SecretIO
             PlayerPrefs.SetInt("NoAds", 1);
             GameAnalytics.NewDesignEvent("NoAdsPurchased");
             if (OnNoAdsPurchased != null)
+            {
                 OnNoAdsPurchased();
+            }
         }
 
         // Called when a game starts; a running countdown is not restarted, so the gap counts the
@@ -66,14 +74,19 @@ namespace SecretIO
         private void InterstitialFetch()
         {
             if (!Ads.IsReady(AdType.Interstitial, interstitialPlacement))
+            {
                 Ads.Load(AdType.Interstitial, interstitialPlacement, null);
+            }
         }
 
-        // Returns true only when an interstitial was shown.
+        // Returns true when a ready interstitial is shown: it counts as shown once Show is called, as
+        // the network reports the ad's close only after the ad.
         public bool ShowInterstitialAd()
         {
             if (NoAds || !counting || Time.realtimeSinceStartup - countDownStart < interstitialGap)
+            {
                 return false;
+            }
 
             if (!Ads.IsReady(AdType.Interstitial, interstitialPlacement))
             {
@@ -81,15 +94,11 @@ namespace SecretIO
                 return false;
             }
 
-            bool shown = false;
-            Ads.Show(AdType.Interstitial, interstitialPlacement, result => { shown = result != ShowResult.Failed; });
-            if (shown)
-            {
-                counting = false;
-                GameAnalytics.NewDesignEvent("InterstitialShowed");
-            }
+            Ads.Show(AdType.Interstitial, interstitialPlacement, null);
+            counting = false;
+            GameAnalytics.NewDesignEvent("InterstitialShowed");
             InterstitialFetch();
-            return shown;
+            return true;
         }
 
         public bool IsIncentivizedAdAvaiable(IncentivizedAdType adType)
@@ -100,7 +109,9 @@ namespace SecretIO
         public void IncentivizedAdFetch(IncentivizedAdType adType)
         {
             if (!IsIncentivizedAdAvaiable(adType))
+            {
                 Ads.Load(AdType.Rewarded, adType.ToString(), null);
+            }
         }
 
         // The result is always reported, also when no ad was ready, so the caller can update its
@@ -121,9 +132,13 @@ namespace SecretIO
         {
             GameAnalytics.NewDesignEvent("IncentivizedAd-" + adType + (success ? "-Success" : "-Fail"));
             if (EventManager.instance != null)
+            {
                 EventManager.instance.EndOfWatchAd(adType.ToString(), success);
+            }
             if (OnIncentivizedAdWatched != null)
+            {
                 OnIncentivizedAdWatched(adType, success);
+            }
         }
     }
 }

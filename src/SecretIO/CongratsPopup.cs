@@ -9,7 +9,9 @@ namespace SecretIO
         {
             base.Handle_OnPopupClosed(popupType);
             if (popupType == type && OnCongratsPopupClosed != null)
+            {
                 OnCongratsPopupClosed();
+            }
         }
     }
 }

@@ -12,9 +12,13 @@ namespace SecretIO
         protected virtual void Awake()
         {
             if (animatorInfo.anim == null)
+            {
                 animatorInfo.anim = GetComponent<Animator>();
+            }
             if (closeButton != null)
+            {
                 closeButton.onClick.AddListener(Close);
+            }
         }
 
         protected virtual void OnEnable()
@@ -33,15 +37,21 @@ namespace SecretIO
         public virtual void Handle_OnPopupOpened(PopupType popupType)
         {
             if (popupType == type)
+            {
                 animatorInfo.Show();
+            }
             else
+            {
                 animatorInfo.Hide();
+            }
         }
 
         public virtual void Handle_OnPopupClosed(PopupType popupType)
         {
             if (popupType == type)
+            {
                 animatorInfo.Hide();
+            }
         }
 
         public virtual void Close()

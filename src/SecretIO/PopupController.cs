@@ -33,9 +33,13 @@ namespace SecretIO
         private void Awake()
         {
             if (instance == null)
+            {
                 instance = this;
+            }
             else if (instance != this)
+            {
                 Destroy(gameObject);
+            }
         }
 
         // A new popup replaces the open one; every popup hides unless it is of the opened type.
@@ -45,13 +49,17 @@ namespace SecretIO
             currentPopupType = type;
             GamePhoDebug.Log("Popup opened : " + type);
             if (OnPopupOpened != null)
+            {
                 OnPopupOpened(type);
+            }
         }
 
         public void OpenConnectionLost(string message)
         {
             if (connectionLostText != null)
+            {
                 connectionLostText.text = message;
+            }
             OpenPopup(PopupType.ConnectionLost);
         }
 
@@ -60,9 +68,17 @@ namespace SecretIO
         public void OpenScreenShotSharePopup(bool conquered)
         {
             if (screenshotImage != null && CaptureScreenshot.instance != null)
+            {
                 screenshotImage.texture = CaptureScreenshot.instance.screenshotWithLogoTexture;
-            if (conqueredTitle != null) conqueredTitle.SetActive(conquered);
-            if (rankTitle != null) rankTitle.SetActive(!conquered);
+            }
+            if (conqueredTitle != null)
+            {
+                conqueredTitle.SetActive(conquered);
+            }
+            if (rankTitle != null)
+            {
+                rankTitle.SetActive(!conquered);
+            }
             OpenPopup(PopupType.ShareScreenshot);
         }
 
@@ -71,21 +87,23 @@ namespace SecretIO
         public void ClosePopup(PopupType type)
         {
             if (!popupOpen || currentPopupType != type)
+            {
                 return;
+            }
             popupOpen = false;
             if (OnPopupClosed != null)
+            {
                 OnPopupClosed(type);
+            }
         }
 
-        public void ClosePopup()
-        {
-            if (popupOpen)
-                ClosePopup(currentPopupType);
-        }
-
+        // Closes whichever popup is open.
         public void CloseAll()
         {
-            ClosePopup();
+            if (popupOpen)
+            {
+                ClosePopup(currentPopupType);
+            }
         }
 
         public void ShareScreenshot()

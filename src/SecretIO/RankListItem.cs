@@ -13,17 +13,23 @@ namespace SecretIO
         public void ShowItem(string unitName, int score, Color color)
         {
             if (!gameObject.activeSelf)
+            {
                 gameObject.SetActive(true);
+            }
             nameText.text = unitName;
             scoreText.text = score.ToString();
             if (colorImage != null)
+            {
                 colorImage.color = color;
+            }
         }
 
         public void HideItem()
         {
             if (gameObject.activeSelf)
+            {
                 gameObject.SetActive(false);
+            }
         }
     }
 }

@@ -18,7 +18,9 @@ namespace SecretIO
         private void Awake()
         {
             if (instance == null)
+            {
                 instance = this;
+            }
             else if (instance != this)
             {
                 Destroy(gameObject);
@@ -32,17 +34,25 @@ namespace SecretIO
         {
             if (Social.localUser.authenticated)
             {
-                if (then != null) then();
+                if (then != null)
+                {
+                    then();
+                }
                 return;
             }
             if (authenticating && then == null)
+            {
                 return;
+            }
             authenticating = true;
             Social.localUser.Authenticate(success =>
             {
                 authenticating = false;
                 GamePhoDebug.Log("Social authenticate : " + success);
-                if (success && then != null) then();
+                if (success && then != null)
+                {
+                    then();
+                }
             });
         }
 

@@ -24,14 +24,18 @@ namespace SecretIO
         private void Awake()
         {
             if (instance == null)
+            {
                 instance = this;
+            }
             else if (instance != this)
             {
                 Destroy(gameObject);
                 return;
             }
             if (audioSource == null)
+            {
                 audioSource = GetComponent<AudioSource>();
+            }
             Apply();
         }
 
@@ -43,7 +47,9 @@ namespace SecretIO
         public void PlaySound(AudioClipType type)
         {
             if (!SoundOn || audioSource == null || clips == null)
+            {
                 return;
+            }
             string clipName = type.ToString();
             for (int i = 0; i < clips.Length; i++)
             {
@@ -59,7 +65,9 @@ namespace SecretIO
         public void SoundToggle()
         {
             if (syncing)
+            {
                 return;
+            }
             SoundOn = !SoundOn;
             SyncToggle();
         }
@@ -67,13 +75,17 @@ namespace SecretIO
         private void Apply()
         {
             if (audioSource != null)
+            {
                 audioSource.mute = !SoundOn;
+            }
         }
 
         private void SyncToggle()
         {
             if (soundToggle == null || soundToggle.isOn == SoundOn)
+            {
                 return;
+            }
             syncing = true;
             soundToggle.isOn = SoundOn;
             syncing = false;

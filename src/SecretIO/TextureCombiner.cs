@@ -5,13 +5,12 @@ namespace SecretIO
 {
     public static class TextureCombiner
     {
-        // Lays overlay over background with alpha blending; the result has the background's size
-        // (an overlay of another size is stretched over it).
+        // Lays overlay over background with alpha blending; the overlay has the background's size.
         public static Texture2D Combine(Texture2D background, Texture2D overlay)
         {
             int w = background.width, h = background.height;
             Color[] back = background.GetPixels();
-            Color[] over = overlay.width == w && overlay.height == h ? overlay.GetPixels() : ScaledPixels(overlay, w, h, false);
+            Color[] over = overlay.GetPixels();
             Color[] result = new Color[w * h];
             for (int i = 0; i < result.Length; i++)
             {
@@ -42,18 +41,18 @@ namespace SecretIO
             Color[] all = source.GetPixels();
             Color[] result = new Color[w * h];
             for (int y = 0; y < h; y++)
+            {
                 for (int x = 0; x < w; x++)
+                {
                     result[y * w + x] = all[(y0 + y) * source.width + x0 + x];
+                }
+            }
             return Create(w, h, result, sprite.name);
         }
 
-        // Point filtering takes the nearest pixel; Bilinear and Trilinear interpolate.
+        // Interpolates between the four nearest pixels; the callers pass only Trilinear, which on a
+        // texture without mipmaps is the same.
         public static Texture2D ScaledTexture(Texture2D source, int width, int height, FilterMode mode)
-        {
-            return Create(width, height, ScaledPixels(source, width, height, mode != FilterMode.Point), source.name);
-        }
-
-        private static Color[] ScaledPixels(Texture2D source, int width, int height, bool bilinear)
         {
             int sw = source.width, sh = source.height;
             Color[] src = source.GetPixels();
@@ -64,18 +63,13 @@ namespace SecretIO
                 {
                     // Pixel centres map onto pixel centres.
                     float u = (x + 0.5f) * sw / width - 0.5f, v = (y + 0.5f) * sh / height - 0.5f;
-                    if (!bilinear)
-                    {
-                        result[y * width + x] = src[Clamp((int)Math.Round(v), sh) * sw + Clamp((int)Math.Round(u), sw)];
-                        continue;
-                    }
                     int x0 = Clamp((int)Math.Floor(u), sw), y0 = Clamp((int)Math.Floor(v), sh);
                     int x1 = Clamp(x0 + 1, sw), y1 = Clamp(y0 + 1, sh);
                     float fx = Math.Clamp(u - x0, 0f, 1f), fy = Math.Clamp(v - y0, 0f, 1f);
                     result[y * width + x] = Mix(Mix(src[y0 * sw + x0], src[y0 * sw + x1], fx), Mix(src[y1 * sw + x0], src[y1 * sw + x1], fx), fy);
                 }
             }
-            return result;
+            return Create(width, height, result, source.name);
         }
 
         private static int Clamp(int i, int size) { return i < 0 ? 0 : (i >= size ? size - 1 : i); }

@@ -10,14 +10,18 @@ namespace SecretIO
             base.Handle_OnPopupOpened(popupType);
             // Marked shown when it opens, so the next first-session start skips it.
             if (popupType == type)
+            {
                 PopupController.instance.TutorialShowed = true;
+            }
         }
 
         public override void Handle_OnPopupClosed(PopupType popupType)
         {
             base.Handle_OnPopupClosed(popupType);
             if (popupType == type && OnTutorialClosed != null)
+            {
                 OnTutorialClosed();
+            }
         }
     }
 }
