@@ -14,7 +14,6 @@ public static class Program
             Environment.SetEnvironmentVariable("LANDIX_HOSTS", "203.0.113.10:9000=127.0.0.1:9000,203.0.113.10:80=127.0.0.1:9080");
         // A landscape phone, as the game's canvas (1920x1080 reference) is laid out for.
         Device.SetScreen(1920, 1080, 420);
-        Screen.orientation = ScreenOrientation.LandscapeLeft;
         Engine.RealTime = true;
         LandixScene.Build();
         Engine.Run(1.5f);

@@ -75,7 +75,7 @@ namespace SecretIO
         {
             if (!Ads.IsReady(AdType.Interstitial, interstitialPlacement))
             {
-                Ads.Load(AdType.Interstitial, interstitialPlacement, null);
+                Ads.Load(AdType.Interstitial, interstitialPlacement);
             }
         }
 
@@ -110,7 +110,7 @@ namespace SecretIO
         {
             if (!IsIncentivizedAdAvaiable(adType))
             {
-                Ads.Load(AdType.Rewarded, adType.ToString(), null);
+                Ads.Load(AdType.Rewarded, adType.ToString());
             }
         }
 

@@ -23,12 +23,11 @@ namespace AdNetwork
             Console.WriteLine("[ads] initialized " + appKey);
         }
 
-        public static void Load(AdType type, string placement, Action<bool> onLoaded)
+        public static void Load(AdType type, string placement)
         {
             bool ok = IsInitialized;
             if (ok) loaded.Add(Key(type, placement));
             Console.WriteLine("[ads] " + type + " '" + placement + "' " + (ok ? "loaded" : "not loaded: SDK not initialized"));
-            if (onLoaded != null) onLoaded(ok);
         }
 
         public static bool IsReady(AdType type, string placement)

@@ -62,15 +62,6 @@ namespace DG.Tweening
             if (onComplete != null) onComplete();
         }
 
-        // Jumps to the end (an endless loop counts as one) and completes.
-        internal void Complete()
-        {
-            if (loops < 0) loops = 1;
-            elapsed = 0f;
-            Step(loops * duration);
-            Finish();
-        }
-
         internal bool TargetGone { get { return target is UnityEngine.Object o && o == null; } }
     }
 
@@ -124,14 +115,14 @@ namespace DG.Tweening
             return t;
         }
 
-        internal static int Kill(object target, bool complete)
+        internal static int Kill(object target)
         {
             int n = 0;
             foreach (Tween t in active.ToArray())
             {
                 if (t.killed || !ReferenceEquals(t.target, target)) continue;
                 n++;
-                if (complete) t.Complete(); else t.killed = true;
+                t.killed = true;
             }
             active.RemoveAll(t => t.killed);
             return n;
@@ -178,24 +169,25 @@ namespace DG.Tweening
                 (a, b, t) => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t)), target);
         }
 
-        public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
+        // No caller asks to complete (complete = true): the tweens are only killed.
+        public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target); }
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
-            return Axis(target, endValue, duration, snapping, true);
+            return Axis(target, endValue, duration, true);
         }
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
-            return Axis(target, endValue, duration, snapping, false);
+            return Axis(target, endValue, duration, false);
         }
 
-        static Tweener Axis(RectTransform rt, float endValue, float duration, bool snapping, bool x)
+        // No caller snaps (snapping = true).
+        static Tweener Axis(RectTransform rt, float endValue, float duration, bool x)
         {
             DOGetter<float> get = () => x ? rt.anchoredPosition.x : rt.anchoredPosition.y;
             DOSetter<float> set = v =>
             {
-                if (snapping) v = (float)Math.Round(v);
                 Vector2 p = rt.anchoredPosition;
                 if (x) p.x = v; else p.y = v;
                 rt.anchoredPosition = p;

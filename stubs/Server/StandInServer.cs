@@ -1,15 +1,15 @@
 // Stand-in for the game's hosted services, on 127.0.0.1 only: the lobby and the game server's verify step
 // (POST /connection, AES with the client's onlineKey), the game WebSocket (/game, see GameRoom.cs) and the
-// cross-promotion service (/api/ads, /api/action, the promoted app's image and page).
+// cross-promotion service (/api/ads, /api/action, the promoted app's image).
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using StbImageWriteSharp;
 using WebSocketSharp.Server;
 
 public static class StandInServer
@@ -163,8 +163,6 @@ public static class StandInServer
         string path = e.Request.Url.AbsolutePath;
         if (path == "/img/promo.png")
             Reply(e.Response, 200, "image/png", promoPng);
-        else if (path == "/app/" + PromoBundle)
-            Reply(e.Response, 200, "text/html", "<html><body><h1>Landix Squares</h1><p>Promoted app page (stand-in).</p></body></html>");
         else
             Reply(e.Response, 404, "text/plain", "not found");
     }
@@ -259,55 +257,13 @@ public static class StandInServer
         catch (Exception) { return null; }
     }
 
-    // A white RGB PNG: signature, IHDR, one zlib IDAT (each row led by filter byte 0), IEND; chunk CRC-32 computed here.
+    // A white RGB PNG, encoded by StbImageWriteSharp.
     private static byte[] BlankPng(int width, int height)
     {
-        byte[] raw = new byte[(width * 3 + 1) * height];
-        for (int i = 0; i < raw.Length; i++) raw[i] = (byte)(i % (width * 3 + 1) == 0 ? 0 : 255);
-        MemoryStream packed = new MemoryStream();
-        using (ZLibStream z = new ZLibStream(packed, CompressionLevel.Optimal, true)) z.Write(raw, 0, raw.Length);
-
+        byte[] white = new byte[width * height * 3];
+        Array.Fill(white, (byte)255);
         MemoryStream png = new MemoryStream();
-        png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-        byte[] header = new byte[13];
-        BigEndian(header, 0, (uint)width);
-        BigEndian(header, 4, (uint)height);
-        header[8] = 8; header[9] = 2;   // 8 bits, truecolour; compression, filter, interlace 0
-        Chunk(png, "IHDR", header);
-        Chunk(png, "IDAT", packed.ToArray());
-        Chunk(png, "IEND", new byte[0]);
+        new ImageWriter().WritePng(white, width, height, ColorComponents.RedGreenBlue, png);
         return png.ToArray();
-    }
-
-    private static void Chunk(MemoryStream png, string type, byte[] data)
-    {
-        byte[] typed = new byte[4 + data.Length];
-        Encoding.ASCII.GetBytes(type).CopyTo(typed, 0);
-        data.CopyTo(typed, 4);
-        byte[] number = new byte[4];
-        BigEndian(number, 0, (uint)data.Length);
-        png.Write(number, 0, 4);
-        png.Write(typed, 0, typed.Length);
-        BigEndian(number, 0, Crc32(typed));
-        png.Write(number, 0, 4);
-    }
-
-    private static uint Crc32(byte[] bytes)
-    {
-        uint crc = 0xFFFFFFFF;
-        foreach (byte b in bytes)
-        {
-            crc ^= b;
-            for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-        }
-        return ~crc;
-    }
-
-    private static void BigEndian(byte[] target, int offset, uint value)
-    {
-        target[offset] = (byte)(value >> 24);
-        target[offset + 1] = (byte)(value >> 16);
-        target[offset + 2] = (byte)(value >> 8);
-        target[offset + 3] = (byte)value;
     }
 }

@@ -218,8 +218,6 @@ namespace UnityEngine
         }
     }
 
-    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3 }
-
     public static class Screen
     {
         internal static int w = 1080, h = 1920;
@@ -227,7 +225,6 @@ namespace UnityEngine
         public static int width { get { return w; } }
         public static int height { get { return h; } }
         public static float dpi { get { return d; } }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
     }
 
     public enum RuntimePlatform

@@ -279,7 +279,8 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public virtual bool isDone { get { return true; } }
+        internal Func<bool> done;   // null: done at once
+        public bool isDone { get { return done == null || done(); } }
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -398,8 +399,6 @@ namespace UnityEngine
                 sub.waiters.Add(this);
                 return false;
             }
-            var p = y.GetType().GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
-            if (p != null && p.PropertyType == typeof(bool)) { wait = () => (bool)p.GetValue(y); return false; }
             wait = always;
             return false;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Camera (main, orthographic size, background colour; nothing is drawn) and Animator
-// (float parameters are stored; the state played on each layer is recorded).
+// (the state played on each layer is recorded; float parameters are taken and dropped).
 using System;
 using System.Collections.Generic;
 
@@ -42,7 +42,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [NonSerialized] Dictionary<int, string> layersMap;
-        [NonSerialized] Dictionary<string, float> floatsMap;
         [NonSerialized] Animator owner;
 
         // Runtime state belongs to this instance even when a clone copied the references.
@@ -50,10 +49,9 @@ namespace UnityEngine
         {
             if (owner == this && layersMap != null) return;
             owner = this;
-            layersMap = new Dictionary<int, string>(); floatsMap = new Dictionary<string, float>();
+            layersMap = new Dictionary<int, string>();
         }
         Dictionary<int, string> layers { get { Own(); return layersMap; } }
-        Dictionary<string, float> floats { get { Own(); return floatsMap; } }
 
         public string GetPlayedState(int layer = 0) { string name; return layers.TryGetValue(layer, out name) ? name : null; }
 
@@ -64,6 +62,6 @@ namespace UnityEngine
             layers[layer] = stateName;
         }
 
-        public void SetFloat(string name, float value) => floats[name] = value;
+        public void SetFloat(string name, float value) { }
     }
 }

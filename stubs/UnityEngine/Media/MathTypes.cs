@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI * 2f / 360f;
-
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Abs(float f) => Math.Abs(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
@@ -102,10 +99,8 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { c = center; e = size * 0.5f; }
 
         public Vector3 size { get { return e * 2f; } set { e = value * 0.5f; } }
-        public Vector3 min { get { return c - e; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return c + e; } set { SetMinMax(min, value); } }
-
-        public void SetMinMax(Vector3 min, Vector3 max) { e = (max - min) * 0.5f; c = min + e; }
+        public Vector3 min { get { return c - e; } }
+        public Vector3 max { get { return c + e; } }
 
         public static bool operator ==(Bounds a, Bounds b) => a.c == b.c && a.e == b.e;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);

@@ -1,82 +1,21 @@
 // Stand-in for the Unity engine's mesh and rendering components: Mesh, MeshFilter, Renderer, MeshRenderer, SpriteRenderer,
 // Collider, MeshCollider, TextMesh (+ TextAnchor). Nothing is drawn; the state is kept.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft = 0 }
 
+    // Keeps what it is given; nothing reads it back, so sizes are not checked and bounds and normals are not computed.
     public sealed class Mesh : Object
     {
-        Vector3[] verts = new Vector3[0];
-        Vector3[] norms = new Vector3[0];
-        Vector2[] uv0 = new Vector2[0];
-        Color32[] cols32;
-        int[] tris = new int[0];
-
-        public Bounds bounds { get; set; }
-
-        static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
-        bool Fits(int n, string what)
-        {
-            if (n == 0 || n == verts.Length) return true;
-            Debug.LogError("Mesh." + what + " is out of bounds. The supplied array needs to be the same size as the Mesh.vertices array.");
-            return false;
-        }
-
-        public Vector3[] vertices
-        {
-            get { return Copy(verts); }
-            set
-            {
-                verts = Copy(value);
-                if (norms.Length != verts.Length) norms = new Vector3[0];
-                if (uv0.Length != verts.Length) uv0 = new Vector2[0];
-                if (cols32 != null && cols32.Length != verts.Length) cols32 = null;
-                RecalculateBounds();
-            }
-        }
-        public int[] triangles
-        {
-            get { return Copy(tris); }
-            set
-            {
-                var t = Copy(value);
-                if (t.Length % 3 != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3."); return; }
-                foreach (int i in t) if (i < 0 || i >= verts.Length) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices. IndexCount: " + t.Length + ", VertexCount: " + verts.Length); return; }
-                tris = t;
-            }
-        }
-        public Vector2[] uv { get { return Copy(uv0); } set { if (Fits(value?.Length ?? 0, "uv")) uv0 = Copy(value); } }
-        public Color32[] colors32
-        {
-            get { return Copy(cols32); }
-            set { if (Fits(value?.Length ?? 0, "colors32")) cols32 = value == null || value.Length == 0 ? null : Copy(value); }
-        }
+        public Vector3[] vertices { get; set; }
+        public int[] triangles { get; set; }
+        public Vector2[] uv { get; set; }
+        public Color32[] colors32 { get; set; }
 
         public void MarkDynamic() { }
-
-        public void RecalculateBounds()
-        {
-            if (verts.Length == 0) { bounds = new Bounds(); return; }
-            Vector3 lo = verts[0], hi = verts[0];
-            foreach (var v in verts) { lo = Vector3.Min(lo, v); hi = Vector3.Max(hi, v); }
-            var b = new Bounds(); b.SetMinMax(lo, hi); bounds = b;
-        }
-
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[verts.Length];
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                Vector3 a = verts[tris[i]], b = verts[tris[i + 1]], c = verts[tris[i + 2]];
-                Vector3 f = Vector3.Cross(b - a, c - a);
-                n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            norms = n;
-        }
+        public void RecalculateBounds() { }
+        public void RecalculateNormals() { }
     }
 
     public sealed class MeshFilter : Component

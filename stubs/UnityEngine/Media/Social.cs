@@ -12,47 +12,10 @@ namespace UnityEngine.SocialPlatforms
         bool authenticated { get; }
     }
 
-    public interface ISocialPlatform
-    {
-        ILocalUser localUser { get; }
-        void ReportScore(long score, string board, Action<bool> callback);
-        void ShowLeaderboardUI();
-        void Authenticate(ILocalUser user, Action<bool> callback);
-    }
-
     public class LocalUser : ILocalUser
     {
-        public string userName { get; set; } = "Player";
         public bool authenticated { get; set; }
-        public void Authenticate(Action<bool> callback) => Social.Active.Authenticate(this, callback);
-    }
-
-    public class Local : ISocialPlatform
-    {
-        readonly LocalUser user = new LocalUser();
-        public ILocalUser localUser => user;
-
-        public void Authenticate(ILocalUser who, Action<bool> callback) { user.authenticated = true; callback?.Invoke(true); }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            if (!user.authenticated || string.IsNullOrEmpty(board)) { callback?.Invoke(false); return; }
-            lock (Social.BestScores)
-            {
-                long best;
-                if (!Social.BestScores.TryGetValue(board, out best) || score > best) Social.BestScores[board] = score;
-            }
-            callback?.Invoke(true);
-        }
-
-        public void ShowLeaderboardUI()
-        {
-            lock (Social.BestScores)
-            {
-                if (Social.BestScores.Count == 0) { Console.WriteLine("[Leaderboards] no scores yet"); return; }
-                foreach (var kv in Social.BestScores) Console.WriteLine("[Leaderboards] " + kv.Key + ": " + kv.Value + " (" + user.userName + ")");
-            }
-        }
+        public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
     }
 }
 
@@ -60,12 +23,29 @@ namespace UnityEngine
 {
     public static class Social
     {
-        static ISocialPlatform active;
+        static readonly LocalUser user = new LocalUser();
         public static readonly Dictionary<string, long> BestScores = new Dictionary<string, long>();
 
-        public static ISocialPlatform Active { get { return active ?? (active = new Local()); } }
-        public static ILocalUser localUser => Active.localUser;
-        public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
-        public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
+        public static ILocalUser localUser => user;
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            if (!user.authenticated || string.IsNullOrEmpty(board)) { callback?.Invoke(false); return; }
+            lock (BestScores)
+            {
+                long best;
+                if (!BestScores.TryGetValue(board, out best) || score > best) BestScores[board] = score;
+            }
+            callback?.Invoke(true);
+        }
+
+        public static void ShowLeaderboardUI()
+        {
+            lock (BestScores)
+            {
+                if (BestScores.Count == 0) { Console.WriteLine("[Leaderboards] no scores yet"); return; }
+                foreach (var kv in BestScores) Console.WriteLine("[Leaderboards] " + kv.Key + ": " + kv.Value);
+            }
+        }
     }
 }

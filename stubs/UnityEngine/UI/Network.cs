@@ -34,14 +34,12 @@ namespace UnityEngine.Networking
             switch (scheme.ToLowerInvariant())
             {
                 case "https": case "wss": return 443;
-                case "ftp": return 21;
                 default: return 80;
             }
         }
 
         private static string HostOf(string hostPort)
         {
-            if (hostPort.StartsWith("[")) { int e = hostPort.IndexOf(']'); return e > 0 ? hostPort.Substring(0, e + 1) : hostPort; }
             int c = hostPort.LastIndexOf(':');
             return c >= 0 ? hostPort.Substring(0, c) : hostPort;
         }
@@ -64,7 +62,7 @@ namespace UnityEngine.Networking
             foreach (var e in Entries())
             {
                 if (!string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase)) continue;
-                string target = e.Value.Contains(':') && !e.Value.EndsWith("]") ? e.Value : e.Value + ":" + port;
+                string target = e.Value.Contains(':') ? e.Value : e.Value + ":" + port;
                 return url.Substring(0, start) + userInfo + target + url.Substring(end);
             }
             return url;
@@ -98,12 +96,6 @@ namespace UnityEngine.Networking
     public class UploadHandlerRaw : UploadHandler
     {
         public UploadHandlerRaw(byte[] data) { this.data = data; }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-        public override bool isDone { get { return webRequest.isDone; } }
     }
 
     public class UnityWebRequest
@@ -142,30 +134,24 @@ namespace UnityEngine.Networking
             headers[name] = value;
         }
 
-        public AsyncOperation Send() { return SendWebRequest(); }
-
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation Send()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new AsyncOperation { done = () => isDone };
             if (cts != null) return op;
             cts = new CancellationTokenSource();
             byte[] body = uploadHandler != null ? uploadHandler.data : null;
-            var hdrs = new Dictionary<string, string>(headers);
-            string target = HostMap.Map(url);
-            var token = cts.Token;
-            Task.Run(async () =>
+            Http.Start(url, method, body, headers, cts.Token, (result, failure) =>
             {
-                try
+                if (failure != null)
                 {
-                    var result = await Http.Send(target, method, body, hdrs, token);
+                    isNetworkError = true;
+                    error = Http.Describe(failure);
+                }
+                else
+                {
                     responseCode = result.Status;
                     if (downloadHandler != null) downloadHandler.bytes = result.Body;
                     if (result.Status >= 400) error = "HTTP/1.1 " + result.Status + " " + result.Reason;
-                }
-                catch (Exception e)
-                {
-                    isNetworkError = true;
-                    error = Http.Describe(e);
                 }
                 done = true;
             });
@@ -180,6 +166,22 @@ namespace UnityEngine.Networking
             public int Status;
             public string Reason;
             public byte[] Body;
+        }
+
+        // Sends on a background task to the address HostMap gives; finish gets the answer, or the failure when there is none.
+        internal static void Start(string url, string method, byte[] body, Dictionary<string, string> headers,
+            CancellationToken token, Action<Result, Exception> finish)
+        {
+            var hdrs = new Dictionary<string, string>(headers);
+            string target = HostMap.Map(url);
+            Task.Run(async () =>
+            {
+                Result result = null;
+                Exception failure = null;
+                try { result = await Send(target, method, body, hdrs, token); }
+                catch (Exception e) { failure = e; }
+                finish(result, failure);
+            });
         }
 
         internal static async Task<Result> Send(string url, string method, byte[] body,
@@ -285,18 +287,15 @@ namespace UnityEngine
 
         private void Start(string url, string method, byte[] postData, Dictionary<string, string> headers)
         {
-            var hdrs = new Dictionary<string, string>(headers);
-            string target = HostMap.Map(url);
             var token = cts.Token;
-            Task.Run(async () =>
+            Http.Start(url, method, postData, headers, token, (r, failure) =>
             {
-                try
+                if (failure != null) err = token.IsCancellationRequested ? "Request aborted" : Http.Describe(failure);
+                else
                 {
-                    var r = await Http.Send(target, method, postData, hdrs, token);
                     body = r.Body;
                     if (r.Status >= 400) err = r.Status + " " + r.Reason;
                 }
-                catch (Exception e) { err = token.IsCancellationRequested ? "Request aborted" : Http.Describe(e); }
                 done = true;
             });
         }
