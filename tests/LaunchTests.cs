@@ -25,4 +25,16 @@ public class LaunchTests : SceneTest
         Assert.Equal("42", menu.highscoreText.text);
         Assert.Equal("42", menu.lastScoreText.text);
     }
+
+    [Fact]
+    public void LaunchShowsTheDeviceLanguageAndEnglishForOthers()
+    {
+        System.Environment.SetEnvironmentVariable("LC_ALL", "fr_FR.UTF-8");
+        Launch();
+        Assert.Contains("SingleLabel: SOLO", Do("show"));
+
+        System.Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8");
+        Launch();
+        Assert.Contains("SingleLabel: SINGLE", Do("show"));
+    }
 }

@@ -16,6 +16,7 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         Environment.SetEnvironmentVariable("LANDIX_DATA", Data);
+        Environment.SetEnvironmentVariable("LC_ALL", "C"); // an English device, whatever the machine's locale
         Environment.SetEnvironmentVariable("LANDIX_HOSTS", "203.0.113.10:9000=127.0.0.1:" + LobbyPort + ",203.0.113.10:80=127.0.0.1:" + PromoPort);
         Launch();
     }

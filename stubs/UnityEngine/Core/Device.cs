@@ -1,5 +1,6 @@
 // Stand-in for the phone the Unity player runs on: Device (fed by the example and tests: keys, touches, pointer
-// events, pause/resume/quit, screen), and the engine's Input, Touch, Screen, Application and SystemInfo.
+// events, pause/resume/quit, screen; its language is the machine's locale, read at each launch), and the engine's
+// Input, Touch, Screen, Application and SystemInfo.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,13 +12,30 @@ namespace UnityEngine
     {
         public static readonly List<string> OpenedUrls = new List<string>();
         public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage Language = SystemLanguage.English;
+        public static SystemLanguage Language = Locale();
         public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static bool Quitted;
 
         internal static readonly List<KeyCode> keyQueue = new List<KeyCode>();
         internal static readonly Queue<KeyValuePair<TouchPhase, Vector2>> touchQueue = new Queue<KeyValuePair<TouchPhase, Vector2>>();
         static PointerEventData pointer;
+
+        // The language setting, as the locale variables give it (LC_ALL, then LC_MESSAGES, then LANG); English where none is set.
+        static SystemLanguage Locale()
+        {
+            string locale = null;
+            foreach (var name in new[] { "LC_ALL", "LC_MESSAGES", "LANG" })
+                if (string.IsNullOrEmpty(locale)) locale = Environment.GetEnvironmentVariable(name);
+            switch ((locale ?? "").Split('_', '.', '@')[0])
+            {
+                case "fr": return SystemLanguage.French;
+                case "de": return SystemLanguage.German;
+                case "ru": return SystemLanguage.Russian;
+                case "es": return SystemLanguage.Spanish;
+                case "tr": return SystemLanguage.Turkish;
+                default: return SystemLanguage.English;
+            }
+        }
 
         public static void PressKey(KeyCode key) { lock (keyQueue) keyQueue.Add(key); }
 
@@ -135,7 +153,7 @@ namespace UnityEngine
             pointer = null; Quitted = false;
             OpenedUrls.Clear();
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            Language = SystemLanguage.English;
+            Language = Locale();
             Platform = RuntimePlatform.Android;
             SetScreen(1080, 1920, 420);
             Application.targetFrameRate = -1;
@@ -234,7 +252,7 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        English = 10, French = 14, Russian = 30, Spanish = 34, Turkish = 37
+        English = 10, French = 14, German = 15, Russian = 30, Spanish = 34, Turkish = 37
     }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
