@@ -1,7 +1,6 @@
 // Landix's start: builds the scene, runs frames in real time and executes the device commands read from standard input.
 using System;
 using System.Collections.Concurrent;
-using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
@@ -32,15 +31,7 @@ public static class Program
         while (!DeviceCommands.Quitted)
         {
             string line;
-            if (lines.TryDequeue(out line))
-            {
-                string[] p = line.Trim().Split(' ');
-                float seconds;
-                if (p.Length == 2 && p[0] == "wait" && float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-                    Engine.Run(seconds);
-                else
-                    Console.Write(DeviceCommands.Execute(line));
-            }
+            if (lines.TryDequeue(out line)) Console.Write(DeviceCommands.Execute(line));
             else if (ended && lines.IsEmpty) break;
             else Engine.Frame();
         }

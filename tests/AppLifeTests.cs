@@ -24,10 +24,9 @@ public class AppLifeTests : SceneTest
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 
-    // A second launch (no tutorial), in landscape, then Play until the round runs.
+    // A second launch (no tutorial), then Play until the round runs.
     static void StartRound(int seed)
     {
-        Device.SetScreen(1920, 1080, 420);
         UnityEngine.Random.InitState(seed);
         Do("click PlayButton");
         Assert.True(Engine.RunUntil(() => On(UIScreenType.Game) && Values.instance.playerId > 0, 10), "no round after Play");

@@ -8,8 +8,8 @@ using Xunit;
 // Job 5: the controller scheme (settings screen, change-controller popup, D-pad, swipe) and sound on/off.
 public class ControlsTests : SceneTest
 {
-    // A landscape phone; a fixed seed places the bases the same way each run.
-    public ControlsTests() { Device.SetScreen(1920, 1080, 420); Random.InitState(5); }
+    // A fixed seed places the bases the same way each run.
+    public ControlsTests() { Random.InitState(5); }
 
     static Player Me() { return Object.FindObjectsOfType<Player>().First(p => p.enabled); }
 
@@ -67,7 +67,6 @@ public class ControlsTests : SceneTest
         Assert.Equal(new[] { 1f, 0.5f, 0.5f }, new[] { settings.swipeToggleTitle.color.a, settings.dpadLeftTitle.color.a, settings.dpadRightTitle.color.a });
 
         Launch();
-        Device.SetScreen(1920, 1080, 420);
         Random.InitState(5);
         settings = SettingsScreen.instance;
         Assert.Equal(ControllerType.Swipe, settings.CurrentController);

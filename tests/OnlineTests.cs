@@ -30,7 +30,6 @@ public class OnlineTests : SceneTest
     {
         ScoreManager.instance.LastScore = Values.instance.MinimumScoreForOnline + 1;
         Launch();
-        Device.SetScreen(1920, 1080, 420);
         Assert.Equal(PopupType.OnlineUnlocked, PopupController.instance.CurrentPopupType);
         Assert.True(Values.instance.OnlineEnabled);
         Assert.Equal(GameType.Multi, Values.instance.GameType);
@@ -130,7 +129,6 @@ public class OnlineTests : SceneTest
         StandInServer.AreaSize = 6;
         StandInServer.Start(LobbyPort, PromoPort);
         Launch();
-        Device.SetScreen(1920, 1080, 420);
         Do("click PlayButton");
         Assert.True(Engine.RunUntil(() => PopupController.instance.CurrentPopupType == PopupType.ConnectionLost, 15));
         Assert.Contains("ConnectionLostText: " + LanguageHandler.language.connectionLost.noAvailableRoom, Do("show"));
@@ -142,7 +140,6 @@ public class OnlineTests : SceneTest
         StandInServer.AreaSize = 100;
         StandInServer.Start(LobbyPort, PromoPort);
         Launch();
-        Device.SetScreen(1920, 1080, 420);
         Join();
         StandInServer.Stop();
         Assert.True(Engine.RunUntil(() => PopupController.instance.CurrentPopupType == PopupType.ConnectionLost, 5));

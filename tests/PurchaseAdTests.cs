@@ -12,7 +12,6 @@ public class PurchaseAdTests : SceneTest
 
     public PurchaseAdTests()
     {
-        Device.SetScreen(1920, 1080, 420);
         Ads.ShownAds.Clear();
         GameAnalytics.DesignEvents.Clear();
     }

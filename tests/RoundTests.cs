@@ -14,7 +14,6 @@ public class RoundTests : SceneTest
 
     public RoundTests()
     {
-        Device.SetScreen(1920, 1080, 420);
         UnityEngine.Random.InitState(5);
     }
 

@@ -27,10 +27,11 @@ public abstract class SceneTest : IDisposable
         return int.TryParse(Environment.GetEnvironmentVariable(variable), out port) ? port : fallback;
     }
 
-    // A launch of the app: everything of the last one is gone but the data folder.
+    // A launch of the app on a landscape phone, as the start's: everything of the last one is gone but the data folder.
     protected void Launch()
     {
         Engine.Reset();
+        Device.SetScreen(1920, 1080, 420);
         UnityEngine.Random.InitState(5); // the same bases and names every run
         LandixScene.Build();
         Engine.Run(1f);

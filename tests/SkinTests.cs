@@ -8,11 +8,6 @@ using Xunit;
 // Jobs 6 and 7: the skins shop with its addons, and the custom skin painter.
 public class SkinTests : SceneTest
 {
-    public SkinTests()
-    {
-        Device.SetScreen(1920, 1080, 420);
-    }
-
     static SkinItemView Item(string skin)
     {
         return Object.FindObjectOfType<SkinListView>().skinItemViewList[SkinHandler.instance.GetSkinIndex(skin)];
