@@ -171,7 +171,8 @@ public class OnlineTests : SceneTest
 
         Assert.Contains("bot added", Do("bot"));
         MultiplayerAI bot = Object.FindObjectOfType<MultiplayerAI>();
-        Assert.True(Engine.RunUntil(() => bot.id > 0, 10), "the bot did not join");
+        // The bot's Init and the player's PlayerConnected come over two sockets, in either order.
+        Assert.True(Engine.RunUntil(() => bot.id > 0 && !string.IsNullOrEmpty(MultiplayerGridManager.instance.multiplayerUnits[bot.id - 1].nameText.text), 10), "the bot did not join");
         MultiplayerUnit other = MultiplayerGridManager.instance.multiplayerUnits[bot.id - 1];
         string name = other.nameText.text;
         Assert.Contains(ServerLog(), l => l.StartsWith("join: id=" + bot.id + " " + name + " "));

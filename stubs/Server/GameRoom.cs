@@ -227,6 +227,8 @@ internal static class GameRoom
         p.Score = (2 * half + 1) * (2 * half + 1);
         players[slot] = p;
         session.Player = p;
+        // Logged before anyone hears of the join, so a client that sees it finds it in the log.
+        StandInServer.Record("join: id=" + p.Id + " " + p.Name + " at " + p.X + "," + p.Y + " direction " + p.Dir + (bigger ? " (bigger base)" : ""));
 
         session.Push(Json(new
         {
@@ -236,7 +238,6 @@ internal static class GameRoom
         string connected = Json(new { type = PlayerConnected, player = p.Info() });
         foreach (ServerPlayer o in players)
             if (o != null && o != p) o.Session.Push(connected);
-        StandInServer.Record("join: id=" + p.Id + " " + p.Name + " at " + p.X + "," + p.Y + " direction " + p.Dir + (bigger ? " (bigger base)" : ""));
     }
 
     // A new player starts towards the farthest border (Up, Right, Down, Left: room ahead of each).

@@ -187,10 +187,12 @@ public static class StandInServer
         response.Close();
     }
 
+    // The request stream stays open: websocket-sharp flushes it after the reply to keep the connection alive, and
+    // a closed one makes it drop the connection unannounced, which fails a client's next request on it.
     private static string ReadBody(Stream stream)
     {
         if (stream == null) return "";
-        using (StreamReader reader = new StreamReader(stream, Encoding.UTF8)) return reader.ReadToEnd();
+        using (StreamReader reader = new StreamReader(stream, Encoding.UTF8, false, 1024, true)) return reader.ReadToEnd();
     }
 
     // Reads one field from a form body (urlencoded as WWWForm sends it) or from a JSON object body.
