@@ -219,7 +219,7 @@ namespace SecretIO
         /// Splits the range from minimum to maximum camera size into equal steps, one per
         /// threshold. The first threshold at or above the score picks the step. With sizes 10 to 20
         /// and 5 thresholds, the step is 2, and a score inside the third threshold gives 10 + 2*2 =
-        /// 14. A score above every threshold keeps the minimum size.
+        /// 14. A score above every threshold gets the maximum size.
         /// </summary>
         private void SetCameraSize(int score)
         {
