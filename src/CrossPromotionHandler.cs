@@ -149,6 +149,7 @@ public class CrossPromotionHandler : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(www.error))
             {
+                www.Dispose();
                 yield break;
             }
             else
@@ -165,9 +166,11 @@ public class CrossPromotionHandler : MonoBehaviour
 
                     yield return StartCoroutine(DownloadImageOrLoadFromCache(cpsr.imageUrl, cpsr.appBundleId, cpsr.version, texture =>
                     {
-                        CrossPromotionSuccess(new CrossPromotionResult(cpsr.appName, cpsr.appUrl, cpsr.appBundleId, texture));
+                        if (texture != null)
+                            CrossPromotionSuccess(new CrossPromotionResult(cpsr.appName, cpsr.appUrl, cpsr.appBundleId, texture));
                     }));
                 }
+                www.Dispose();
             }
         }
         else
@@ -198,9 +201,9 @@ public class CrossPromotionHandler : MonoBehaviour
             WWW www = new WWW(url);
             yield return www;
             
-            if (www.texture != null)
+            // An error or a body that is no image loads nothing, and nothing is cached.
+            if (string.IsNullOrEmpty(www.error) && texture.LoadImage(www.bytes))
             {
-                texture = www.texture;
                 PlayerPrefs.SetString(filename, System.Convert.ToBase64String(texture.EncodeToPNG()));
                 GamePhoDebug.Log("loaded from planetary cloud data system - and saved to device : " + texture.name);
                 callback(texture);
@@ -210,6 +213,7 @@ public class CrossPromotionHandler : MonoBehaviour
                 GamePhoDebug.Log("null");
                 callback(null);
             }
+            www.Dispose();
         }
     }
 
@@ -240,6 +244,7 @@ public class CrossPromotionHandler : MonoBehaviour
             }
         }
 
+        www.Dispose();
         MNP.HidePreloader();
         Application.OpenURL(url);
     }
@@ -268,6 +273,7 @@ public class CrossPromotionHandler : MonoBehaviour
                 break;
             }
         }
+        www.Dispose();
     }
 
     public static IEnumerator SendEventToServer(string eventName, string target, float timeOut, System.Action<bool> callback)
@@ -296,5 +302,6 @@ public class CrossPromotionHandler : MonoBehaviour
         }
 
         callback(!timedOut && string.IsNullOrEmpty(www.error));
+        www.Dispose();
     }
 }

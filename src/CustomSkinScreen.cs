@@ -36,7 +36,8 @@ public class CustomSkinScreen : MonoBehaviour
         }
         else
         {
-            Destroy(instance);
+            Destroy(this);
+            return;
         }
         // Only when the root folder is missing, one blank PNG is written per slot, named
         // emptyCustomSkin's name plus the slot number. A write failure returns from Awake and

@@ -12,7 +12,7 @@ public class GridMeshHandler : MonoBehaviour
         if (instance == null)
             instance = this;
         else
-            Destroy(instance);
+            Destroy(this);
     }
 
     public GridMesh meshesPrefab;
@@ -38,6 +38,7 @@ public class GridMeshHandler : MonoBehaviour
 
         // Picks the largest divisor of areaSize from 2 to 15; for 100 that is 10, giving 10 by 10
         // submeshes.
+        submeshSize = 0;
         for (i = 2; i < 16; i++)
         {
             if (areaSize % i == 0)

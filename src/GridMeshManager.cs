@@ -20,7 +20,7 @@ public class GridMeshManager : MonoBehaviour {
 		if (instance == null) {
 			instance = this;
 		} else {
-			Destroy(instance);
+			Destroy(this);
 		}
 	}
 

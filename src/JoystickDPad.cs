@@ -80,14 +80,17 @@ public class JoystickDPad : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     public void OnEndDrag(PointerEventData eventData)
     {
-		// giving up this dpad now
-        pointerId = -1;
-        ChangeDirection(DPadDirection.None);
+		// giving up this dpad now, if the drag that ends is the one that holds it
+        if (eventData.pointerId == pointerId)
+        {
+            pointerId = -1;
+            ChangeDirection(DPadDirection.None);
+        }
     }
     public void OnPointerExit(PointerEventData eventData)
     {
 		// if the drag action is not this then ignore it, otherwise give up this dpad
-        if (!eventData.dragging)
+        if (!eventData.dragging && eventData.pointerId == pointerId)
         {
             // Leaving without a drag releases the pad. During a drag, OnEndDrag does that instead.
             pointerId = -1;
@@ -133,7 +136,7 @@ public class JoystickDPad : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 		/* this method is used to claim this dPad if:
 		1. the dpad is not in a activate state
 		2. the event position is more than "threshold" away from the center position */
-        if (direction == DPadDirection.None && Vector2.Distance(rectTransform.anchoredPosition + rectTransform.sizeDelta / 2f, eventData.position) > threshold)
+        if (direction == DPadDirection.None && Vector2.Distance(centerPos, eventData.position) > threshold)
         {
             pointerId = eventData.pointerId;
             // Routing drag events to this pad lets a touch that slid in from elsewhere keep

@@ -70,5 +70,7 @@ public class SavePicture : MonoBehaviour
 
         byte[] bytes = t.EncodeToPNG();
         System.IO.File.WriteAllBytes(CostumePath, bytes);
+        Destroy(texture);
+        Destroy(t);
     }
 }

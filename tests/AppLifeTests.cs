@@ -182,5 +182,12 @@ public class AppLifeTests : SceneTest
         int row, column;
         manager.GetGridIndexes(manager.GetGridPosition(3, half + 7), out row, out column);
         Assert.Equal(new[] { 3, half + 7 }, new[] { row, column });
+
+        // A second manager that awakes leaves the first one in place.
+        GameObject second = new GameObject("GridMeshManager2");
+        second.AddComponent<GridMeshManager>();
+        Engine.Frame();
+        Assert.True(GridMeshManager.instance != null && GridMeshManager.instance == manager);
+        Assert.True(second.GetComponent<GridMeshManager>() == null);
     }
 }

@@ -154,11 +154,22 @@ public class OnlineTests : SceneTest
         LaunchUnlocked();
         Values.instance.ControllerType = ControllerType.Swipe;
         Join();
+        lock (GameAnalyticsSDK.GameAnalytics.DesignEvents) GameAnalyticsSDK.GameAnalytics.DesignEvents.Clear();
         Assert.True(StandInServer.KickOut(Values.instance.playerId));
         Assert.True(Engine.RunUntil(() => ServerLog().Count(l => l.StartsWith("join: ")) == 2 && On(UIScreenType.Game), 10), "no second join");
+        // The closed socket of the kick-out is no lost connection.
+        Assert.DoesNotContain("ConnectionLost", GameAnalyticsSDK.GameAnalytics.DesignEvents);
+        Assert.NotEqual(PopupType.ConnectionLost, PopupController.instance.CurrentPopupType);
         MultiplayerUnit me = MultiplayerGridManager.instance.multiplayerUnits[Values.instance.playerId - 1];
         Assert.True(me.gameObject.activeSelf);
         Turn(me, "swipe");
+
+        // Back under its id, the player's unit keeps the clock at the server's step (133 ms) while no message sets it.
+        StandInServer.Stop();
+        Assert.True(Engine.RunUntil(() => On(UIScreenType.Main), 5));
+        long clock = Values.instance.ClockTime;
+        Engine.Run(1f);
+        Assert.InRange(Values.instance.ClockTime - clock, 3, 9);
     }
 
     [Fact]
@@ -183,5 +194,10 @@ public class OnlineTests : SceneTest
         Assert.True(Engine.RunUntil(() => other.gameObject.activeSelf, 3), "the bot is not in view");
         GridPosition at = bot.gridPosition;
         Assert.True(Engine.RunUntil(() => !bot.gridPosition.Equals(at), 3));
+
+        // An Init places the bot and its first target lies around the spawn cell, not where it stood.
+        GridPosition spawn = new GridPosition(bot.gridPosition.X < 50 ? 80 : 20, bot.gridPosition.Y < 50 ? 80 : 20);
+        bot.HandleMessage("{\"type\":1,\"id\":" + bot.id + ",\"x\":" + spawn.X + ",\"y\":" + spawn.Y + ",\"direction\":0}");
+        Assert.True(GridPosition.Distance(bot.targetPosition, spawn) <= Values.instance.MaxTargetRange);
     }
 }

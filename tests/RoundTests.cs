@@ -148,6 +148,16 @@ public class RoundTests : SceneTest
         Texture2D shot = CaptureScreenshot.instance.screenshotWithLogoTexture;
         Assert.Equal((Color32)Camera.main.backgroundColor, (Color32)shot.GetPixel(0, 0));
         Assert.NotEqual((Color32)shot.GetPixel(0, 0), (Color32)shot.GetPixel(40, 40));
+
+        // Loading left for the menu and opened again: one new map and one player base.
+        GameAnalyticsSDK.GameAnalytics.DesignEvents.Clear();
+        UIScreenController.instance.OpenLoading();
+        UIScreenController.instance.OpenMainMenu();
+        UIScreenController.instance.OpenLoading();
+        Assert.True(Engine.RunUntil(() => UIScreenController.instance.CurrentScreenType == UIScreenType.Game, 5));
+        Engine.Run(2f);
+        Assert.Single(GameAnalyticsSDK.GameAnalytics.DesignEvents, e => e == "New_Map_Creation");
+        Assert.Single(Grid.Units, u => u != null && u.UnitType == UnitType.Player);
     }
 
     [Fact]
@@ -181,6 +191,14 @@ public class RoundTests : SceneTest
         Cell(16, 12, 100 + b); Cell(17, 12, 100 + b);
         Cell(18, 12, 300 + b, 300 + b);
         ai[0].RemovePreviousStatus(new GridPosition(14, 14), 300 + a); // a leaves its land beside its trail
+        // c's land has a notch open to the outside at (31,32), which touches the enclosed cells only diagonally,
+        // at (32,33); c's trail closes the bottom at row 34.
+        int c = ai[2].Id;
+        foreach (int[] p in new[] { new[] { 31, 31 }, new[] { 31, 33 }, new[] { 31, 34 }, new[] { 31, 35 }, new[] { 32, 31 }, new[] { 32, 32 },
+            new[] { 32, 35 }, new[] { 33, 31 }, new[] { 33, 35 }, new[] { 34, 31 }, new[] { 34, 35 } })
+            Cell(p[0], p[1], 100 + c);
+        for (int y = 32; y < 35; y++) Cell(34, y, 200 + c);
+        ai[2].RemovePreviousStatus(new GridPosition(34, 35), 300 + c);
         Engine.Frame();
 
         Assert.Equal(25 + 15 + 15, Cells(100 + a));
@@ -188,6 +206,7 @@ public class RoundTests : SceneTest
         Assert.Equal(0, Cells(100 + b));
         Assert.Null(Grid.Units[b - 1]);
         Assert.Equal(1, ai[0].killCount);
+        Assert.Equal(14 + 5, Cells(100 + c)); // its land and trail, and the five enclosed cells
     }
 
     [Fact]

@@ -12,6 +12,7 @@ public class SharingTests : SceneTest
         Engine.RealTime = false;
         base.Dispose();
         StandInServer.Stop();
+        StandInServer.PromoImagePath = "/img/promo.png";
     }
 
     // Requests of the constructor's launch (session 1, made before any server ran) are left out.
@@ -54,6 +55,11 @@ public class SharingTests : SceneTest
         Device.OpenedUrls.Clear();
         Do("click FacebookButton", "pause", "resume", "wait 1.5");
         Assert.Equal(new[] { "fb://page/000000000000000" }, Device.OpenedUrls);
+
+        // A pause before the click is not the app link opening: the web page follows.
+        Device.OpenedUrls.Clear();
+        Do("pause", "resume", "click FacebookButton", "wait 1.5");
+        Assert.Equal(2, Device.OpenedUrls.Count);
 
         Device.OpenedUrls.Clear();
         Do("click TwitterButton");
@@ -142,6 +148,18 @@ public class SharingTests : SceneTest
         promo = UnityEngine.Object.FindObjectOfType<CrossPromotionButton>();
         Assert.True(Engine.RunUntil(() => promo.appIcon.sprite != null, 10));
         Assert.Equal(3, promo.appIcon.sprite.texture.width);
+
+        // An image that cannot be had (404): no promotion is shown and nothing is cached.
+        StandInServer.PromoImagePath = "/img/gone.png";
+        int shown = 0;
+        CrossPromotionHandler.CrossPromotionEvent count = result => shown++;
+        CrossPromotionHandler.OnCrossPromotionSuccess += count;
+        Launch();
+        Assert.True(Engine.RunUntil(() => Logged("promo image: /img/gone.png") == 1, 10));
+        Engine.Run(0.5f);
+        CrossPromotionHandler.OnCrossPromotionSuccess -= count;
+        Assert.Equal(0, shown);
+        Assert.False(PlayerPrefs.HasKey("com.landix.squares-gone-1"));
     }
 
     [Fact]

@@ -98,6 +98,7 @@ namespace SecretIO
             actionRange = Random.Range(Values.instance.MinActionRange, Values.instance.MaxActionRange);
 
             ChooseTargetPosition();
+            locked = TargetType.OutOfBase;
 
             nameText.characterSize = 0.05f;
 

@@ -62,7 +62,7 @@ namespace SecretIO
 
             dpadRightToggle.onValueChanged.AddListener((isOn) =>
             {
-                var c = dpadLeftTitle.color;
+                var c = dpadRightTitle.color;
                 if (isOn)
                 {
                     c.a = 1;
@@ -78,7 +78,7 @@ namespace SecretIO
 
             swipeToggle.onValueChanged.AddListener((isOn) =>
             {
-                var c = dpadLeftTitle.color;
+                var c = swipeToggleTitle.color;
                 if (isOn)
                 {
                     c.a = 1;

@@ -34,8 +34,8 @@ namespace SecretIO
                 {
                     do
                     {
-                        x++;
-                    } while (--lastRowLength > 0 && array[y][x]);
+                        if (--lastRowLength == 0) return;
+                    } while (array[y][++x]);
                     sx = x;
                 }
                 else

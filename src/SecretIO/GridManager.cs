@@ -159,7 +159,8 @@ namespace SecretIO
             }
             else
             {
-                Destroy(instance); 
+                Destroy(this);
+                return;
             }
 
             areaSize = Values.instance.AreaSize;
@@ -1045,16 +1046,15 @@ namespace SecretIO
             {
                 for (int y = 0; y < areaSize; y++)
                 {
-                    // The min/max updates use else-if, so a single matching cell leaves the max at
-                    // int.MinValue. With one matching cell at x = 5, minX becomes 4 after
-                    // widening, while maxX stays unset before the increment.
+                    // Each matching cell can set both bounds, so a single cell at x = 5 gives
+                    // minX = maxX = 5, widened to 4 and 6.
                     if (playerId == gridCells[x][y].CellStatus%100)
                     {
                         if (minX > x)
                         {
                             minX = x;
                         }
-                        else if (maxX < x)
+                        if (maxX < x)
                         {
                             maxX = x;
                         }
@@ -1063,7 +1063,7 @@ namespace SecretIO
                         {
                             minY = y;
                         }
-                        else if (maxY < y)
+                        if (maxY < y)
                         {
                             maxY = y;
                         }

@@ -76,11 +76,12 @@ namespace SecretIO
                     text.text = message;
                 }
             }
-            else if (current == UIScreenType.Game)
+            else if (current != UIScreenType.Loading)
             {
-                // Reaching Game stops a pending regenerate, so the game is not rebuilt after it
-                // has started.
+                // Leaving Loading, for Game or back to Main, stops a pending regenerate, so the
+                // game is not rebuilt after it has started or twice by two runs.
                 isStopped = true;
+                StopAllCoroutines();
             }
 
             if (current == UIScreenType.Loading)
@@ -110,8 +111,8 @@ namespace SecretIO
                 yield return 0;
             }
 
-            // Skipped if Game was reached meanwhile. The one-second wait comes between the reset
-            // and the creation of the player base.
+            // Skipped if Loading was left meanwhile, which also stops this run during the
+            // one-second wait between the reset and the creation of the player base.
             if (!isStopped)
             {
                 GridManager.instance.ResetGame();

@@ -160,10 +160,10 @@ public class MultiplayerAI : MonoBehaviour {
         {
             initializeEvent = JsonUtility.FromJson<InitializeEvent>(message);
 
-			// Initialize must run before SetStartDirection so the first target is chosen from the
-			// previous grid position.
-			Initialize();
+			// SetStartDirection must run before Initialize so the first target is chosen around the
+			// spawn cell.
 			SetStartDirection((UnitDirection)initializeEvent.direction, new GridPosition(initializeEvent.x, initializeEvent.y));
+			Initialize();
             id = initializeEvent.id;
 		}
         else if (type == WebSocketCommunication.EventType.Move)

@@ -348,7 +348,7 @@ namespace SecretIO
             while (true)
             {
                 // Real time is used, so the clock keeps its pace when Time.timeScale changes.
-                yield return new WaitForSecondsRealtime(133.33333f);
+                yield return new WaitForSecondsRealtime(0.13333333f);
                 Values.instance.ClockTime++;
             }
         }

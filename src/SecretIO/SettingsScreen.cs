@@ -135,7 +135,7 @@ namespace SecretIO
             });
             dpadRightToggle.onValueChanged.AddListener((bool isOn) =>
             {
-                Color color = dpadLeftTitle.color;
+                Color color = dpadRightTitle.color;
                 if (isOn)
                 {
                     color.a = 1;
@@ -147,7 +147,7 @@ namespace SecretIO
             });
             swipeToggle.onValueChanged.AddListener((bool isOn) =>
             {
-                Color color = dpadLeftTitle.color;
+                Color color = swipeToggleTitle.color;
                 if (isOn)
                 {
                     color.a = 1;
@@ -177,9 +177,9 @@ namespace SecretIO
         
             RectTransform rt = (RectTransform)(grid.transform);
             int childCount   = rt.childCount;
-            // Cells are made square and fill the grid width: width 600, 3 children and spacing 20
-            // give (600 - 60) / 3 = 180.
-            float buttonSize = (rt.rect.width - childCount * grid.spacing.x) / childCount;
+            // Cells are made square and fill the grid width: width 600, 3 children and the 2 gaps
+            // of spacing 30 between them give (600 - 60) / 3 = 180.
+            float buttonSize = (rt.rect.width - (childCount - 1) * grid.spacing.x) / childCount;
             // The ratio of new to design cell size. Title offsets and font sizes are scaled by it
             // so labels keep their place relative to the cell.
             float multiplier = buttonSize / grid.cellSize.x;

@@ -63,8 +63,13 @@ namespace SecretIO
         /// </summary>
         void SkinHandler_OnSkinUpdated()
         {
-            // Destroys the previous texture, so repeated skin changes do not pile up textures.
-            if (currentSkinConfTex != null) DestroyImmediate(currentSkinConfTex);
+            // Destroys the previous sprite and its texture, so repeated skin changes do not pile
+            // them up.
+            if (currentSkinConfTex != null)
+            {
+                DestroyImmediate(currentSkinImage.sprite);
+                DestroyImmediate(currentSkinConfTex);
+            }
 
             Texture2D currentSkinDup = TextureCombiner.Dublicate(SkinHandler.instance.GetPlayerSkin());
             Texture2D currentScaled = (TextureCombiner.ScaledTexture(currentSkinDup, 256, 256, FilterMode.Trilinear));

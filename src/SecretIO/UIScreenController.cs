@@ -230,6 +230,8 @@ namespace SecretIO
         IEnumerator OpenFacebookPageRoutine()
         {
             facebookPageOppening = true;
+            // Only a pause after this app link counts as having opened it.
+            leftApp = false;
             Application.OpenURL("fb://page/000000000000000");
             yield return new WaitForSeconds(1);
 
@@ -285,7 +287,8 @@ namespace SecretIO
             MNP.ShowPreloader(LanguageHandler.language.shareLoading.title, LanguageHandler.language.shareLoading.message);
 
             // The preloader is hidden both when the share callback arrives and after ShareMedia.
-            // The handler removes itself after one call.
+            // The handler removes itself after one call, and is never added twice.
+            AndroidSocialGate.OnShareIntentCallback -= AndroidSocialGate_OnShareIntentCallback;
             AndroidSocialGate.OnShareIntentCallback += AndroidSocialGate_OnShareIntentCallback;
             yield return StartCoroutine(CaptureScreenshot.instance.TakeScreenshotCoroutine());
             if(Values.instance.GameType == GameType.Single)

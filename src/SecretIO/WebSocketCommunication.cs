@@ -37,6 +37,8 @@ namespace SecretIO
             Ping
         }
 
+        private const float PingTimeOut = 2f;
+
         public delegate void TurnAction(UnitDirection direction);
         public static event TurnAction OnTurn;
 
@@ -204,6 +206,8 @@ namespace SecretIO
 
             ws.OnClose += (sender, e) =>
             {
+                if (sender != ws)
+                    return;
                 UnityMainThreadDispatcher.Instance().Enqueue(() =>
                 {
                     GamePhoDebug.Log("Closed -> Reason : " + e.Reason + " - Code : " + e.Code);
@@ -257,6 +261,7 @@ namespace SecretIO
 
             if (type == EventType.Init)
             {
+                CloseAction();
                 if (Values.instance.ControllerType == ControllerType.DPadLeft ||
                     Values.instance.ControllerType == ControllerType.DPadRight)
                 {
@@ -325,7 +330,9 @@ namespace SecretIO
             {
                 kickedOutEvent = JsonUtility.FromJson<KickedOutEvent>(message);
                 connected = false;
-                ws.Close();
+                WebSocket kickedOut = ws;
+                ws = null;
+                kickedOut.Close();
                 StartGame();
             }
             else if (type == EventType.InstantMove)
@@ -436,7 +443,10 @@ namespace SecretIO
                                     (string url) =>
                                     {
                                         GamePhoDebug.Log(url);
-                                        StartCoroutine(VerifyServer(url, serverListResponseData.token));
+                                        if (url == null)
+                                            HandleErrorCodes(3, "CheckYourConnection");
+                                        else
+                                            StartCoroutine(VerifyServer(url, serverListResponseData.token));
                                     }));
                             }
                             else
@@ -445,6 +455,7 @@ namespace SecretIO
                             }
                         }
                     }
+                    www.Dispose();
                 }
                 else
                 {
@@ -486,6 +497,7 @@ namespace SecretIO
                 cachedServerIp = ip;
                 Connect(verifyServerResponseData.ws);
             }
+            www.Dispose();
         }
 
         IEnumerator GetOptimalServer(string[] serverList, Action<string> callback)
@@ -517,9 +529,12 @@ namespace SecretIO
         IEnumerator GetPing(string address, Action<int> callback)
         {
             var ping = new Ping(address);
-            yield return new WaitUntil(() => ping.isDone);
+            // A host that never answers counts as unreachable (time -1) once PingTimeOut has passed.
+            float start = Time.realtimeSinceStartup;
+            yield return new WaitUntil(() => ping.isDone || Time.realtimeSinceStartup - start > PingTimeOut);
             callback(ping.time);
             GamePhoDebug.Log(string.Format("{0} : {1}", address, ping.time));
+            ping.DestroyPing();
         }
     }
 }

@@ -24,6 +24,7 @@ public static class StandInServer
     public static int AreaSize = 100;
     public static int MaxPlayers = 20;
     public static int TickMs = 133;
+    public static string PromoImagePath = "/img/promo.png";   // the image /api/ads names; only this one is served
 
     private static HttpServer lobby, promo;
     private static int lobbyPort;
@@ -144,7 +145,7 @@ public static class StandInServer
             Record("promo ads: udid=" + Str(request, "udid") + " os=" + Str(request, "os") + " bundleId=" + Str(request, "bundleId") + " session=" + Str(request, "sessionId"));
             ReplyData(e.Response, ToJson(new
             {
-                imageUrl = PromoHost + "/img/promo.png",
+                imageUrl = PromoHost + PromoImagePath,
                 appName = "Landix Squares",
                 appUrl = PromoHost + "/app/" + PromoBundle,
                 appBundleId = PromoBundle,
@@ -161,6 +162,7 @@ public static class StandInServer
     private static void PromoGet(object sender, HttpRequestEventArgs e)
     {
         string path = e.Request.Url.AbsolutePath;
+        Record("promo image: " + path);
         if (path == "/img/promo.png")
             Reply(e.Response, 200, "image/png", promoPng);
         else

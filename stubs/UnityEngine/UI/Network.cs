@@ -157,6 +157,9 @@ namespace UnityEngine.Networking
             });
             return op;
         }
+
+        // Aborts a request still in flight; an answered one has nothing left to release.
+        public void Dispose() { if (cts != null && !done) cts.Cancel(); }
     }
 
     internal static class Http
@@ -304,17 +307,7 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !done; } }
         public string error { get { return done ? err : null; } }
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
-
-        // A new texture from the downloaded image each time; null when the bytes are not an image.
-        public Texture2D texture
-        {
-            get
-            {
-                if (!done || body.Length == 0) return null;
-                var t = new Texture2D(2, 2);
-                return t.LoadImage(body) ? t : null;
-            }
-        }
+        public byte[] bytes { get { return done ? body : new byte[0]; } }
 
         public void Dispose() { if (!done) cts.Cancel(); }
     }
@@ -327,6 +320,9 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         public int time { get { return done ? ms : -1; } }
 
+        // As in Unity, a ping that gets no answer is never done. The ICMP request ends by itself after 2 s.
+        public void DestroyPing() { }
+
         public Ping(string address)
         {
             string target = HostMap.MapHost(address);
@@ -337,11 +333,10 @@ namespace UnityEngine
                     using (var p = new System.Net.NetworkInformation.Ping())
                     {
                         var reply = await p.SendPingAsync(target, 2000);
-                        if (reply.Status == System.Net.NetworkInformation.IPStatus.Success) ms = (int)reply.RoundtripTime;
+                        if (reply.Status == System.Net.NetworkInformation.IPStatus.Success) { ms = (int)reply.RoundtripTime; done = true; }
                     }
                 }
-                catch (Exception) { ms = -1; }
-                done = true;
+                catch (Exception) { }
             });
         }
     }
