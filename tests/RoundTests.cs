@@ -165,7 +165,7 @@ public class RoundTests : SceneTest
     {
         Unit[] ai = FrozenRound();
         int[] id = ai.Select(u => u.Id).ToArray();
-        Cell(30, 30, 500, 300 + id[0], 300 + id[1]);        // head-on on free land: both die
+        Cell(30, 30, (int)CellStatus.Free, 300 + id[0], 300 + id[1]);        // head-on on free land: both die
         Cell(40, 40, 100 + id[2], 300 + id[2], 300 + id[3]); // head-on in 2's land: 3 dies, 2 kills
         GridCell cut = Cell(50, 50, 200 + id[4], 300 + id[5]); // 5 crosses 4's trail
         Cell(60, 60, 200 + id[6], 300 + id[6]);              // 6 on its own trail

@@ -147,7 +147,7 @@ namespace SecretIO
                 // is picked.
                 if (gridPosition.Equals(returnPosition))
                 {
-                    if (GridManager.instance.GridCells[gridPosition.X][gridPosition.Y].CellStatus == 100 + id)
+                    if (GridManager.instance.GridCells[gridPosition.X][gridPosition.Y].CellStatus == (int)CellStatus.Base + id)
                     {
                         ChooseTargetPosition();
                         locked = TargetType.OutOfBase;
@@ -177,12 +177,12 @@ namespace SecretIO
                 // that cell becomes trail (200 + id), and only then is the next cell marked as the
                 // head.
                 previousDirection = nextDirection;
-                RemovePreviousStatus(gridPosition, 300 + this.id);
-                ChangeUnitStatus(gridPosition, 200 + id);
+                RemovePreviousStatus(gridPosition, (int)CellStatus.StatusWithBase + this.id);
+                ChangeUnitStatus(gridPosition, (int)CellStatus.Area + id);
                 ChooseDirection(nextDirection);
 
                 nextTranformPosition += nextTransformPositionDistance;
-                ChangeUnitStatus(nextGridPosition, 300 + this.id);
+                ChangeUnitStatus(nextGridPosition, (int)CellStatus.StatusWithBase + this.id);
                 gridPosition = nextGridPosition;
 
             }
@@ -221,7 +221,7 @@ namespace SecretIO
                     targetPosition.X = gridPosition.X - diffX;
                     targetPosition.Y = gridPosition.Y - diffY;
 
-                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == 500)
+                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == (int)CellStatus.Free)
                     {
                         break;
                     }
@@ -233,7 +233,7 @@ namespace SecretIO
                     targetPosition.X = gridPosition.X + diffX;
                     targetPosition.Y = gridPosition.Y - diffY;
 
-                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == 500)
+                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == (int)CellStatus.Free)
                     {
                         break;
                     }
@@ -244,7 +244,7 @@ namespace SecretIO
                     diffY = generalOffset;
                     targetPosition.X = gridPosition.X + diffX;
                     targetPosition.Y = gridPosition.Y + diffY;
-                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == 500)
+                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == (int)CellStatus.Free)
                     {
                         break;
                     }
@@ -255,7 +255,7 @@ namespace SecretIO
                     diffY = generalOffset;
                     targetPosition.X = gridPosition.X - diffX;
                     targetPosition.Y = gridPosition.Y + diffY;
-                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == 500)
+                    if (GridManager.instance.GridCells[targetPosition.X][targetPosition.Y].CellStatus == (int)CellStatus.Free)
                     {
                         break;
                     }
@@ -273,7 +273,7 @@ namespace SecretIO
         /// </summary>
         UnitDirection GetNextDirection2(GridPosition targetPosition)
         {
-            int[] distances = new int[4]; //0-right, 1-top, 2-left, 3-bottom
+            int[] distances = new int[4];
             List<int> enumIndexes = new List<int>();
             int xd = targetPosition.X - gridPosition.X;
             int yd = targetPosition.Y - gridPosition.Y;
@@ -287,122 +287,122 @@ namespace SecretIO
             if (xd < 0 && yd > 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[1] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[2] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[0] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[3] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
-                enumIndexes.Add(1);
-                enumIndexes.Add(2);
-                enumIndexes.Add(0);
-                enumIndexes.Add(3);
+                enumIndexes.Add((int)UnitDirection.Right);
+                enumIndexes.Add((int)UnitDirection.Down);
+                enumIndexes.Add((int)UnitDirection.Up);
+                enumIndexes.Add((int)UnitDirection.Left);
             }
             else if (xd >= 0 && yd > 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[1] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[0] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[2] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[3] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
-                enumIndexes.Add(1);
-                enumIndexes.Add(0);
-                enumIndexes.Add(2);
-                enumIndexes.Add(3);
+                enumIndexes.Add((int)UnitDirection.Right);
+                enumIndexes.Add((int)UnitDirection.Up);
+                enumIndexes.Add((int)UnitDirection.Down);
+                enumIndexes.Add((int)UnitDirection.Left);
             }
             else if (xd >= 0 && yd < 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[3] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[0] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[2] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[1] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
-                enumIndexes.Add(3);
-                enumIndexes.Add(0);
-                enumIndexes.Add(2);
-                enumIndexes.Add(1);
+                enumIndexes.Add((int)UnitDirection.Left);
+                enumIndexes.Add((int)UnitDirection.Up);
+                enumIndexes.Add((int)UnitDirection.Down);
+                enumIndexes.Add((int)UnitDirection.Right);
             }
             else if (xd < 0 && yd < 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[3] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[2] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[0] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[1] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
-                enumIndexes.Add(3);
-                enumIndexes.Add(2);
-                enumIndexes.Add(0);
-                enumIndexes.Add(1);
+                enumIndexes.Add((int)UnitDirection.Left);
+                enumIndexes.Add((int)UnitDirection.Down);
+                enumIndexes.Add((int)UnitDirection.Up);
+                enumIndexes.Add((int)UnitDirection.Right);
             }
             else if (xd < 0 && yd == 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[2] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[1] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[3] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[0] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
-                enumIndexes.Add(2);
-                enumIndexes.Add(1);
-                enumIndexes.Add(3);
-                enumIndexes.Add(0);
+                enumIndexes.Add((int)UnitDirection.Down);
+                enumIndexes.Add((int)UnitDirection.Right);
+                enumIndexes.Add((int)UnitDirection.Left);
+                enumIndexes.Add((int)UnitDirection.Up);
             }
             else if (xd > 0 && yd == 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[0] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[1] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[3] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[2] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
-                enumIndexes.Add(0);
-                enumIndexes.Add(1);
-                enumIndexes.Add(3);
-                enumIndexes.Add(2);
+                enumIndexes.Add((int)UnitDirection.Up);
+                enumIndexes.Add((int)UnitDirection.Right);
+                enumIndexes.Add((int)UnitDirection.Left);
+                enumIndexes.Add((int)UnitDirection.Down);
             }
 
 
             // This returns the first passable direction in preference order, not the one with the
             // smallest distance. If every neighbour is blocked, or the unit is already on the
-            // target (no branch matches), result stays 0, which is right.
+            // target (no branch matches), result stays 0, which is UnitDirection.Up.
             int minVal = int.MaxValue;
 
             for (int i = 0; i < enumIndexes.Count; i++)
@@ -456,7 +456,7 @@ namespace SecretIO
                 for (int j = 0; j < areaSize; j++)
                 {
                     GridCell tmpGridCell = gridCells[i][j];
-                    if (tmpGridCell.CellStatus >= 100 && tmpGridCell.CellStatus < 200)
+                    if (tmpGridCell.CellStatus >= (int)CellStatus.Base && tmpGridCell.CellStatus < (int)CellStatus.Area)
                     {
                         if (tmpGridCell.CellStatus % 100 == this.id)
                         {
@@ -546,7 +546,7 @@ namespace SecretIO
             {
                 GridCell checkCell = gridCells[movingPos.X][movingPos.Y];
 
-                if (checkCell.CellStatus >= 200 && checkCell.CellStatus < 300 && checkCell.CellStatus % 200 != this.id && checkCell.CellStatus % 200 == Values.instance.playerId)
+                if (checkCell.CellStatus >= (int)CellStatus.Area && checkCell.CellStatus < (int)CellStatus.StatusWithBase && checkCell.CellStatus % 200 != this.id && checkCell.CellStatus % 200 == Values.instance.playerId)
                 {
                     pos = movingPos;
                     return true;

@@ -282,7 +282,7 @@ namespace SecretIO
                 int x; CellType cellType = CellType.None;
                 // Status is hundreds times category plus owner id: 1xx is base, 2xx is trail, 3xx
                 // is head. For example, 205 is a trail of player 5. 500 and -1 both give owner 0.
-                if (curCellStatus == 500 || curCellStatus == -1) 
+                if (curCellStatus == (int)CellStatus.Free || curCellStatus == -1) 
                     x = 0;
                 else
                 {
@@ -297,15 +297,15 @@ namespace SecretIO
                 if (x != id)
                 {
                     if (x == 0) cellType = CellType.Empty;
-                    else if (curCellStatus >= 100 && curCellStatus < 200) cellType = CellType.EnemyBase;
-                    else if (curCellStatus >= 200 && curCellStatus < 300) cellType = CellType.EnemyTrail;
-                    else if (curCellStatus >= 300 && curCellStatus < 400) cellType = CellType.EnemyHead;
+                    else if (curCellStatus >= (int)CellStatus.Base && curCellStatus < (int)CellStatus.Area) cellType = CellType.EnemyBase;
+                    else if (curCellStatus >= (int)CellStatus.Area && curCellStatus < (int)CellStatus.StatusWithBase) cellType = CellType.EnemyTrail;
+                    else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.EnemyHead;
                 }
                 else
                 {
-                    if (curCellStatus >= 100 && curCellStatus < 200) cellType = CellType.MyBase;
-                    else if (curCellStatus >= 200 && curCellStatus < 300) cellType = CellType.MyTrail;
-                    else if (curCellStatus >= 300 && curCellStatus < 400) cellType = CellType.MyHead;
+                    if (curCellStatus >= (int)CellStatus.Base && curCellStatus < (int)CellStatus.Area) cellType = CellType.MyBase;
+                    else if (curCellStatus >= (int)CellStatus.Area && curCellStatus < (int)CellStatus.StatusWithBase) cellType = CellType.MyTrail;
+                    else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.MyHead;
                 }
                 
                 // Once the unit stands on its target, the next target depends on the type of cell
@@ -551,15 +551,15 @@ namespace SecretIO
             // 303.
             previousDirection = nextDirection;
 
-            RemovePreviousStatus(gridPosition, 300 + id);
+            RemovePreviousStatus(gridPosition, (int)CellStatus.StatusWithBase + id);
 
-            ChangeUnitStatus(gridPosition, 200 + id);
+            ChangeUnitStatus(gridPosition, (int)CellStatus.Area + id);
 
             ChooseDirection(nextDirection);
 
             nextTranformPosition += nextTransformPositionDistance;
 
-            ChangeUnitStatus(nextGridPosition, 300 + id);
+            ChangeUnitStatus(nextGridPosition, (int)CellStatus.StatusWithBase + id);
             
             gridPosition = nextGridPosition;
         }
@@ -785,7 +785,7 @@ namespace SecretIO
         {
             int x;
             int curCellStatus = _x.CellStatus;
-            if (curCellStatus == 500 || curCellStatus == -1) 
+            if (curCellStatus == (int)CellStatus.Free || curCellStatus == -1) 
                 x = 0;
             else
             {
@@ -797,15 +797,15 @@ namespace SecretIO
             if (x != id)
             {
                 if (x == 0) cellType = CellType.Empty;
-                else if (curCellStatus >= 100 && curCellStatus < 200) cellType = CellType.EnemyBase;
-                else if (curCellStatus >= 200 && curCellStatus < 300) cellType = CellType.EnemyTrail;
-                else if (curCellStatus >= 300 && curCellStatus < 400) cellType = CellType.EnemyHead;
+                else if (curCellStatus >= (int)CellStatus.Base && curCellStatus < (int)CellStatus.Area) cellType = CellType.EnemyBase;
+                else if (curCellStatus >= (int)CellStatus.Area && curCellStatus < (int)CellStatus.StatusWithBase) cellType = CellType.EnemyTrail;
+                else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.EnemyHead;
             }
             else
             {
-                if (curCellStatus >= 100 && curCellStatus < 200) cellType = CellType.MyBase;
-                else if (curCellStatus >= 200 && curCellStatus < 300) cellType = CellType.MyTrail;
-                else if (curCellStatus >= 300 && curCellStatus < 400) cellType = CellType.MyHead;
+                if (curCellStatus >= (int)CellStatus.Base && curCellStatus < (int)CellStatus.Area) cellType = CellType.MyBase;
+                else if (curCellStatus >= (int)CellStatus.Area && curCellStatus < (int)CellStatus.StatusWithBase) cellType = CellType.MyTrail;
+                else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.MyHead;
             }
             
             PositionInfo info = new PositionInfo(x, _x.position, cellType);

@@ -469,10 +469,10 @@ namespace SecretIO
 	{
 		public GridPosition position = new GridPosition(0, 0);
 		/// <summary>
-		/// 500 is the status for an unowned cell, and ResetCell returns to it.
+		/// CellStatus.Free (500) is the status for an unowned cell, and ResetCell returns to it.
 		/// </summary>
-		private int cellStatus = 500;
-		private int previousCellStatus = 500;
+		private int cellStatus = (int)SecretIO.CellStatus.Free;
+		private int previousCellStatus = (int)SecretIO.CellStatus.Free;
 
 		private int ownerId = -1;
 		public List<int> statusActions = new List<int>();
@@ -510,11 +510,11 @@ namespace SecretIO
 				cellStatus = value;
 				// Statuses 100-199 carry the owner in their last two digits, e.g. 137 gives owner
 				// 37; 500 and -1 clear it and other values keep the old owner.
-				if (value >= 100 && value < 200)
+				if (value >= (int)SecretIO.CellStatus.Base && value < (int)SecretIO.CellStatus.Area)
 				{
 					ownerId = value % 100;
 				}
-				else if (value == 500 || value == -1)
+				else if (value == (int)SecretIO.CellStatus.Free || value == -1)
 				{
 					ownerId = -1;
 				}
@@ -536,8 +536,8 @@ namespace SecretIO
 
 		public void ResetCell()
 		{
-			cellStatus = 500;
-			previousCellStatus = 500;
+			cellStatus = (int)SecretIO.CellStatus.Free;
+			previousCellStatus = (int)SecretIO.CellStatus.Free;
 			isColored = false;
 			timestamp = 0;
 			ownerId = -1;

@@ -118,7 +118,7 @@ namespace SecretIO
             // and a 4-way neighbour also belongs to that id in the 100–299 range. For example, id
             // 3 leaves a cell with status 103 while a neighbour holds 203. The id is queued in
             // toBeFill and its area is filled on the next CellUpdate.
-            if (gc.CellStatus % 100 == playerId && status >= 300 && status % 300 == playerId && gc.CellStatus >= 100 && gc.CellStatus < 200)
+            if (gc.CellStatus % 100 == playerId && status >= (int)CellStatus.StatusWithBase && status % 300 == playerId && gc.CellStatus >= (int)CellStatus.Base && gc.CellStatus < (int)CellStatus.Area)
             {
                 GridCell[] neighbourCells = Get4wayOfCell(gc);
 
@@ -365,7 +365,7 @@ namespace SecretIO
                     for (int k = 0; k < baseSizeY; k++)
                     {
                         // pIndex is the first free slot + 1, so the base status is 100 + id.
-                        gridCells[x + i][y + k].CellStatus = 100 + pIndex;
+                        gridCells[x + i][y + k].CellStatus = (int)CellStatus.Base + pIndex;
                     }
                 }
 
@@ -375,7 +375,7 @@ namespace SecretIO
 
                 // The unit starts on the middle of the base edge it faces. For example, on a 5x5
                 // base at (10,10) facing direction 0, it starts at (14,12).
-                if (dir == 0)
+                if (dir == UnitDirection.Up)
                 { 
                     pos = new GridPosition(x + baseSizeX - 1, y + (baseSizeY - 1) / 2);
                 }
@@ -484,7 +484,7 @@ namespace SecretIO
                 {
                     for (int k = 0; k < baseSizeY; k++)
                     {
-                        gridCells[x + i][y + k].statusActions.Add(100 + pIndex);
+                        gridCells[x + i][y + k].statusActions.Add((int)CellStatus.Base + pIndex);
                    }
                 }
 
@@ -492,7 +492,7 @@ namespace SecretIO
 
                 GridPosition pos;
 
-                if (dir == 0)
+                if (dir == UnitDirection.Up)
                 {
                     pos = new GridPosition(x + baseSizeX - 1, y + (baseSizeY - 1) / 2);
                 }
@@ -644,7 +644,7 @@ namespace SecretIO
                     {
                         int playerIdInStatus = gc.statusActions[0] % 100;
 
-                        if (gc.CellStatus % 100 == playerIdInStatus && gc.statusActions[0] >= 300 && gc.statusActions[0] % 300 == playerIdInStatus && gc.CellStatus >= 100 && gc.CellStatus < 200 && !filledPlayerList.Contains(playerIdInStatus))
+                        if (gc.CellStatus % 100 == playerIdInStatus && gc.statusActions[0] >= (int)CellStatus.StatusWithBase && gc.statusActions[0] % 300 == playerIdInStatus && gc.CellStatus >= (int)CellStatus.Base && gc.CellStatus < (int)CellStatus.Area && !filledPlayerList.Contains(playerIdInStatus))
                         {
 
                             GridCell[] neighbourCells = Get4wayOfCell(gc);
@@ -685,7 +685,7 @@ namespace SecretIO
                     {
                         int playerIdInStatus = gc.statusActions[0] % 100;
 
-                        if (gc.CellStatus % 100 == playerIdInStatus && gc.statusActions[0] >= 300 && gc.statusActions[0] % 300 == playerIdInStatus && gc.CellStatus >= 100 && gc.CellStatus < 200 && !filledPlayerList.Contains(playerIdInStatus))
+                        if (gc.CellStatus % 100 == playerIdInStatus && gc.statusActions[0] >= (int)CellStatus.StatusWithBase && gc.statusActions[0] % 300 == playerIdInStatus && gc.CellStatus >= (int)CellStatus.Base && gc.CellStatus < (int)CellStatus.Area && !filledPlayerList.Contains(playerIdInStatus))
                         {
 
                             GridCell[] neighbourCells = Get4wayOfCell(gc);
@@ -736,7 +736,7 @@ namespace SecretIO
                                 cs.CellStatus = (int)CellStatus.Free;
                             } else
                             {
-                                cs.CellStatus = 100 + cs.OwnerId;
+                                cs.CellStatus = (int)CellStatus.Base + cs.OwnerId;
                             }
                         }
                         else if (cs.OwnerId == i)
@@ -896,15 +896,15 @@ namespace SecretIO
 
             for (int i = 0; i < size; i++)
             {
-                if (gc.statusActions[i] >= 100 && gc.statusActions[i] < 200)
+                if (gc.statusActions[i] >= (int)CellStatus.Base && gc.statusActions[i] < (int)CellStatus.Area)
                 {
                     list_100.Add(gc.statusActions[i]);
                 }
-                else if (gc.statusActions[i] >= 200 && gc.statusActions[i] < 300)
+                else if (gc.statusActions[i] >= (int)CellStatus.Area && gc.statusActions[i] < (int)CellStatus.StatusWithBase)
                 {
                     list_200.Add(gc.statusActions[i]);
                 }
-                else if (gc.statusActions[i] >= 300 && gc.statusActions[i] < 400)
+                else if (gc.statusActions[i] >= (int)CellStatus.StatusWithBase && gc.statusActions[i] < 400)
                 {
                     list_300.Add(gc.statusActions[i]);
                 }
@@ -924,7 +924,7 @@ namespace SecretIO
                     }
                 }
 
-                if (gcCS % 200 > 0 && gcCS < 300 && gcCS >= 200)
+                if (gcCS % 200 > 0 && gcCS < (int)CellStatus.StatusWithBase && gcCS >= (int)CellStatus.Area)
                 {
                     DeathList.Insert(0, gcCS % 200);
 
@@ -940,7 +940,7 @@ namespace SecretIO
             {
                 DeathList.Insert(0, list_300[0] % 300);
             }
-            else if (gcCS >= 200 && gcCS < 300 && list_300.Count > 0)
+            else if (gcCS >= (int)CellStatus.Area && gcCS < (int)CellStatus.StatusWithBase && list_300.Count > 0)
             {
                 if (gcCS % 200 == list_300[0] % 300)
                 {
@@ -963,21 +963,21 @@ namespace SecretIO
                     }
                 }
             }
-            else if (gcCS == 500 && list_300.Count > 0)
+            else if (gcCS == (int)CellStatus.Free && list_300.Count > 0)
             {
                 gc.CellStatus = list_300[0];
             }
             else if (list_200.Count > 0)
             {
-                if (gcCS == 500 || (gcCS >= 100 && gcCS < 200 && gcCS % 100 != list_200[0] % 200) || (gcCS >= 300 && gcCS< 400 && gcCS%300 == list_200[0]%200))
+                if (gcCS == (int)CellStatus.Free || (gcCS >= (int)CellStatus.Base && gcCS < (int)CellStatus.Area && gcCS % 100 != list_200[0] % 200) || (gcCS >= (int)CellStatus.StatusWithBase && gcCS< 400 && gcCS%300 == list_200[0]%200))
                 {
                     gc.CellStatus = list_200[0];
 
                     gc.statusActions.Remove(list_200[0]);
                 }
-                else if (gcCS >= 100 && gcCS < 200 && gcCS % 100 == list_200[0] % 200)
+                else if (gcCS >= (int)CellStatus.Base && gcCS < (int)CellStatus.Area && gcCS % 100 == list_200[0] % 200)
                 {
-                    gc.CellStatus = 100 + gc.OwnerId;
+                    gc.CellStatus = (int)CellStatus.Base + gc.OwnerId;
 
                     gc.statusActions.Remove(list_200[0]);
 
@@ -1015,7 +1015,7 @@ namespace SecretIO
 
                 if (maxPlayerIndex != -1)
                 {
-                    gc.CellStatus = 100 + maxPlayerIndex;
+                    gc.CellStatus = (int)CellStatus.Base + maxPlayerIndex;
                 }
 
 
@@ -1112,7 +1112,7 @@ namespace SecretIO
 
                     // Trail and unit cells of this id (200–499) are marked false again, so they
                     // turn into area as well.
-                    if ((playerId == gridCells[xIdx][yIdx].CellStatus % 100) && (gridCells[xIdx][yIdx].CellStatus >= 200 && gridCells[xIdx][yIdx].CellStatus < 500))
+                    if ((playerId == gridCells[xIdx][yIdx].CellStatus % 100) && (gridCells[xIdx][yIdx].CellStatus >= (int)CellStatus.Area && gridCells[xIdx][yIdx].CellStatus < (int)CellStatus.Free))
                     {
                         grid[i][k] = false;
                     }
@@ -1127,7 +1127,7 @@ namespace SecretIO
                 {
                     if (!grid[i][k])
                     {
-                        gridCells[minX + i][minY + k].statusActions.Add(100 + playerId);
+                        gridCells[minX + i][minY + k].statusActions.Add((int)CellStatus.Base + playerId);
                         totalSquareCount++;
                     }
                 }

@@ -225,7 +225,7 @@ public class MultiplayerAI : MonoBehaviour {
 				if (gridPosition.Equals (returnPosition)) {
                     // A status of 100 plus id marks this bot's own base cell; if the return cell
                     // is no longer owned, a fresh base point is picked.
-                    if (MultiplayerGridManager.instance.gridCells[gridPosition.X][gridPosition.Y].CellStatus == (100 + id))
+                    if (MultiplayerGridManager.instance.gridCells[gridPosition.X][gridPosition.Y].CellStatus == ((int)CellStatus.Base + id))
                     {
                         ChooseTargetPosition();
                         locked = TargetType.OutOfBase;
@@ -301,28 +301,28 @@ public class MultiplayerAI : MonoBehaviour {
 
 				// Status 500 marks the cell a valid target; up to 20 tries are made and otherwise
 				// the last candidate is kept.
-				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == 500) {
+				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == (int)CellStatus.Free) {
 					break;
 				}
 			} else if (randomDir == 1 && (gridPosition.X + (targetRange - distance) < Values.instance.AreaSize - 1 && gridPosition.Y - distance > 1)) {
 				targetPosition.X = gridPosition.X + (targetRange - distance);
 				targetPosition.Y = gridPosition.Y - distance;
 				
-				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == 500) {
+				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == (int)CellStatus.Free) {
 					break;
 				}
 			} else if (randomDir == 2 && (gridPosition.X + (targetRange - distance) < Values.instance.AreaSize - 1 && gridPosition.Y + distance < Values.instance.AreaSize - 1)) {
 				targetPosition.X = gridPosition.X + (targetRange - distance);
 				targetPosition.Y = gridPosition.Y + distance;
 				
-				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == 500) {
+				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == (int)CellStatus.Free) {
 					break;
 				}
 			} else if (randomDir == 3 && (gridPosition.X - (targetRange - distance) > 1 && gridPosition.Y + distance < Values.instance.AreaSize - 1)) {
 				targetPosition.X = gridPosition.X - (targetRange - distance);
 				targetPosition.Y = gridPosition.Y + distance;
 				
-				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == 500) {
+				if (MultiplayerGridManager.instance.gridCells [targetPosition.X] [targetPosition.Y].CellStatus == (int)CellStatus.Free) {
 					break;
 				}
 			}
@@ -496,7 +496,7 @@ public class MultiplayerAI : MonoBehaviour {
                 GridCell cell = gridCells[x][y];
 
                 // Only statuses 100 to 199 with matching remainder count as this bot's base.
-                if(cell.CellStatus >= 100 && cell.CellStatus < 200 && cell.CellStatus % 100 == id)
+                if(cell.CellStatus >= (int)CellStatus.Base && cell.CellStatus < (int)CellStatus.Area && cell.CellStatus % 100 == id)
                 {
                     basePointPositions.Add(cell.position);
                 }
@@ -569,7 +569,7 @@ public class MultiplayerAI : MonoBehaviour {
 
             // A hit needs a trail status in 200..299 whose owner is not this bot and equals
             // Values.instance.playerId, so only that one player is chased.
-            if (otherCell.CellStatus >= 200 && otherCell.CellStatus < 300 && otherCell.CellStatus % 200 != id && otherCell.CellStatus % 200 == Values.instance.playerId) {
+            if (otherCell.CellStatus >= (int)CellStatus.Area && otherCell.CellStatus < (int)CellStatus.StatusWithBase && otherCell.CellStatus % 200 != id && otherCell.CellStatus % 200 == Values.instance.playerId) {
 				pos = movingPos;
 				return true;
 			}
@@ -692,7 +692,7 @@ public class MultiplayerAI : MonoBehaviour {
 		Debug.LogError ("Verify Code : " + www.responseCode);
 
 		// A 403 is treated like a transport error and restarts discovery from the server list.
-		if (www.isError || www.responseCode == 403) {
+		if (www.isError || www.responseCode == (long)GamePho.HandleRequest.HTTPStatusCodes.Forbidden) {
 			Debug.Log ("Verify Error : " + www.error);
 			StartCoroutine (GetServerList ());
 		} else {

@@ -116,15 +116,15 @@ namespace SecretIO {
                             // Status 500 paints the standard color, 100-199 a player color by the
                             // last two digits, and 200-299 the trail variant; other values are
                             // stored without painting.
-                            if (gridProp == 500)
+                            if (gridProp == (int)CellStatus.Free)
                             {
                                 gridMeshHandler.ChangeGridColor(curX, curY, colorStandard, (byte)0, gc.timestamp);
                             }
-                            else if (gridProp >= 100 && gridProp < 200)
+                            else if (gridProp >= (int)CellStatus.Base && gridProp < (int)CellStatus.Area)
                             {
                                 gridMeshHandler.ChangeGridColor(curX, curY, Values.instance.GetColor(gridProp % 100), (byte)1, gc.timestamp);
                             }
-                            else if (gridProp >= 200 && gridProp < 300)
+                            else if (gridProp >= (int)CellStatus.Area && gridProp < (int)CellStatus.StatusWithBase)
                             {
                                 gridMeshHandler.ChangeGridColor(curX, curY, Values.instance.GetColor_Var(gridProp % 200), (byte)2, gc.timestamp);
                             }

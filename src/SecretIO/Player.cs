@@ -62,11 +62,11 @@ namespace SecretIO
                 // accepted call wins, so Right is used unless Right is blocked.
                 if (previousDirection != UnitDirection.Up)
                 {
-                    ChooseDirection(0);
+                    ChooseDirection(UnitDirection.Up);
                 }
                 if (previousDirection != UnitDirection.Right)
                 {
-                    ChooseDirection(1);
+                    ChooseDirection(UnitDirection.Right);
                 }
             }
             else if (direction == 5)
@@ -74,11 +74,11 @@ namespace SecretIO
                 // Code 5 does the same with Down then Left.
                 if (previousDirection != UnitDirection.Down)
                 {
-                    ChooseDirection(2);
+                    ChooseDirection(UnitDirection.Down);
                 }
                 if (previousDirection != UnitDirection.Left)
                 {
-                    ChooseDirection(3);
+                    ChooseDirection(UnitDirection.Left);
                 }
             }
         }
@@ -146,13 +146,13 @@ namespace SecretIO
                 // Order matters: the cell just left is changed from status 300+id to 200+id before
                 // the next target is chosen, then the new cell is marked 300+id.
                 previousDirection = nextDirection;
-                RemovePreviousStatus(gridPosition, 300 + id);
-                ChangeUnitStatus(gridPosition, 200 + id);
+                RemovePreviousStatus(gridPosition, (int)CellStatus.StatusWithBase + id);
+                ChangeUnitStatus(gridPosition, (int)CellStatus.Area + id);
                 // A pending turn takes effect only here, at a cell boundary, so the unit stays
                 // aligned to the grid.
                 ChooseDirection(nextDirection);
                 nextTranformPosition += nextTransformPositionDistance;
-                ChangeUnitStatus(nextGridPosition, 300 + id);
+                ChangeUnitStatus(nextGridPosition, (int)CellStatus.StatusWithBase + id);
                 gridPosition = nextGridPosition;
             }
 
