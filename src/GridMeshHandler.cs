@@ -58,7 +58,7 @@ public class GridMeshHandler : MonoBehaviour
                 gridMeshes[i] = new GridMesh[subMeshAxisCount];
                 for (j = 0; j < subMeshAxisCount; j++)
                 {
-                    GridMesh mesh = Instantiate(meshesPrefab, position, rotation, transform) as GridMesh;
+                    GridMesh mesh = Instantiate(meshesPrefab, position, rotation, transform);
                     // Submesh offsets are column along x and row along y, matching
                     // GetGridPosition.
                     mesh.CreateGridMesh(new Vector3(j * subMeshEdgeLenght, i * subMeshEdgeLenght, 0), submeshSize, submeshSize, 0);

@@ -97,8 +97,8 @@ public class GridMeshManager : MonoBehaviour {
 
         // Rows map to world y and columns to world x; the half-cell offset returns the cell
         // centre, e.g. row 2, column 3 at GridSize 1 gives (3.5, 2.5).
-        return (float)rowIndex * Vector3.up * gridSize +
-               (float)columnIndex * Vector3.right * gridSize + new Vector3(1, 1, 0) * gridSize / 2;
+        return rowIndex * Vector3.up * gridSize +
+               columnIndex * Vector3.right * gridSize + new Vector3(1, 1, 0) * gridSize / 2;
 	}
 
 	public bool GetGridIndexes(Vector3 position, out int rowIndex, out int columnIndex)

@@ -808,8 +808,7 @@ namespace SecretIO
                 else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.MyHead;
             }
             
-            PositionInfo info = new PositionInfo(x, _x.position, cellType);
-            return info;
+            return new PositionInfo(x, _x.position, cellType);
         }
 
         /// <summary>

@@ -316,7 +316,7 @@ namespace SecretIO
 		{
 			int index = rowIndex * ColumnCount + columnIndex;
 			int vertexIndex = index * 4;
-			return (Color)colors[vertexIndex];
+			return colors[vertexIndex];
 		}
 
 		/// <summary>

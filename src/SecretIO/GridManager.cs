@@ -175,7 +175,7 @@ namespace SecretIO
 
             for (int i = 0; i < Values.instance.MaxPlayerSize; i++)
             {
-                emptyUnits.Enqueue(Instantiate(Values.instance.EmptyUnitPrefab, new Vector3(-50, -50, 0), Quaternion.identity, transform) as Transform);
+                emptyUnits.Enqueue(Instantiate(Values.instance.EmptyUnitPrefab, new Vector3(-50, -50, 0), Quaternion.identity, transform));
             }
 
             units = new Unit[Values.instance.MaxPlayerSize];
@@ -1007,7 +1007,7 @@ namespace SecretIO
                     {
                         if (item % 300 != maxPlayerIndex && maxPlayerIndex != -1)
                         {
-                            DeathList.Insert(0, (int)item % 300);
+                            DeathList.Insert(0, item % 300);
                             AddKill(maxPlayerIndex);
                         }
                     }
@@ -1167,7 +1167,7 @@ namespace SecretIO
                         else if (status >= (int)CellStatus.Area && status < (int)CellStatus.StatusWithBase)
                         {
                            
-                            gridMeshHandler.ChangeGridColor(i, j, Values.instance.GetColor_Var((int)status % 200), 2, gridCells[i][j].timestamp);
+                            gridMeshHandler.ChangeGridColor(i, j, Values.instance.GetColor_Var(status % 200), 2, gridCells[i][j].timestamp);
                         }
 
                         gridCells[i][j].isColored = true;
@@ -1239,7 +1239,7 @@ namespace SecretIO
                     else if (status >= (int)CellStatus.Area && status < (int)CellStatus.StatusWithBase)
                     {
 
-                        gridMeshHandler.ChangeGridColor(i, j, Values.instance.GetColor_Var((int)status % 200), 2, gridCells[i][j].timestamp);
+                        gridMeshHandler.ChangeGridColor(i, j, Values.instance.GetColor_Var(status % 200), 2, gridCells[i][j].timestamp);
                     }
 
                     gridCells[i][j].isColored = true;

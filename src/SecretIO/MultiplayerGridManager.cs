@@ -82,7 +82,7 @@ namespace SecretIO {
                 Vector3 pos = Vector3.one * -50;
                 for (int i = 0, count = multiplayerUnits.Count; i < maxPlayerSize - count; i++)
                 {
-                    multiplayerUnits.Add(Instantiate(unitPrefab, pos, Quaternion.identity, unitContainer) as MultiplayerUnit);
+                    multiplayerUnits.Add(Instantiate(unitPrefab, pos, Quaternion.identity, unitContainer));
                 }
             }
         }
@@ -118,15 +118,15 @@ namespace SecretIO {
                             // stored without painting.
                             if (gridProp == (int)CellStatus.Free)
                             {
-                                gridMeshHandler.ChangeGridColor(curX, curY, colorStandard, (byte)0, gc.timestamp);
+                                gridMeshHandler.ChangeGridColor(curX, curY, colorStandard, 0, gc.timestamp);
                             }
                             else if (gridProp >= (int)CellStatus.Base && gridProp < (int)CellStatus.Area)
                             {
-                                gridMeshHandler.ChangeGridColor(curX, curY, Values.instance.GetColor(gridProp % 100), (byte)1, gc.timestamp);
+                                gridMeshHandler.ChangeGridColor(curX, curY, Values.instance.GetColor(gridProp % 100), 1, gc.timestamp);
                             }
                             else if (gridProp >= (int)CellStatus.Area && gridProp < (int)CellStatus.StatusWithBase)
                             {
-                                gridMeshHandler.ChangeGridColor(curX, curY, Values.instance.GetColor_Var(gridProp % 200), (byte)2, gc.timestamp);
+                                gridMeshHandler.ChangeGridColor(curX, curY, Values.instance.GetColor_Var(gridProp % 200), 2, gc.timestamp);
                             }
                             gc.isColored = true;
                         }
@@ -185,7 +185,7 @@ namespace SecretIO {
         public void ColorCell(int x, int y, int status)
         {
             // Always paints the trail variant, so status is expected to be in the 200 range.
-            gridMeshHandler.ChangeGridColor(x, y, Values.instance.GetColor_Var(status % 200), (byte)2, gridCells[x][y].timestamp);
+            gridMeshHandler.ChangeGridColor(x, y, Values.instance.GetColor_Var(status % 200), 2, gridCells[x][y].timestamp);
         }
 
         private void CreateNewGrid(int _size)
@@ -206,13 +206,13 @@ namespace SecretIO {
                     if (i == 0 || j == 0 || i == _size - 1 || j == _size - 1)
                     {
                         gridCells[i][j].CellStatus = -1;
-                        gridMeshHandler.ChangeGridColor(i, j, Values.instance.BorderColor, (byte)0, Time.realtimeSinceStartup);
+                        gridMeshHandler.ChangeGridColor(i, j, Values.instance.BorderColor, 0, Time.realtimeSinceStartup);
                     }
                     else
                     {
                         // The Color constructor takes floats in 0-1, so these components exceed
                         // that range.
-                        gridMeshHandler.ChangeGridColor(i, j, new Color(100, 100, 100, 255), (byte)3, Time.realtimeSinceStartup);
+                        gridMeshHandler.ChangeGridColor(i, j, new Color(100, 100, 100, 255), 3, Time.realtimeSinceStartup);
                     }
                 }
             }
@@ -234,7 +234,7 @@ namespace SecretIO {
             if (playerId > 0 && multiplayerUnits[playerId - 1].gameObject.activeSelf) //player is in the viewport
             {
                 MultiplayerUnit mu = multiplayerUnits[playerId - 1];
-                Transform go = Instantiate(Values.instance.GhostUnitPrefab, mu.transform.position, Quaternion.identity) as Transform;
+                Transform go = Instantiate(Values.instance.GhostUnitPrefab, mu.transform.position, Quaternion.identity);
                 Ghost ghost = go.GetComponent<Ghost>();
                 ghost.Initialize(playerId, mu.nameText.text, mu.image.sprite, new bool[] { mu.hasAddon1, mu.hasAddon2, mu.hasAddon3 });
                 mu.gameObject.SetActive(false);
