@@ -13,7 +13,7 @@ public class GridMeshManager : MonoBehaviour {
     /// Origin offsets of the four tiles in units of one tile edge; index order 0..3 must match the
     /// quadrant routing below (0 low/low, 1 right, 2 top, 3 both high).
     /// </summary>
-    private Vector2[] fourDimPos = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
+    private Vector2[] tileOffsets = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
 
 	void Awake()
 	{
@@ -30,9 +30,9 @@ public class GridMeshManager : MonoBehaviour {
 		// World edge length of one tile, e.g. 50 cells at GridSize 0.5 gives 25 units.
 		meshEdgeLenght = singleMeshSize * Values.instance.GridSize;
 
-		for (int x = 0; x < fourDimPos.Length; x++) {
-			meshes[x].CreateGridMesh(new Vector3(meshEdgeLenght * fourDimPos[x].x,
-                                                 meshEdgeLenght * fourDimPos[x].y, 0), singleMeshSize, singleMeshSize, 0);
+		for (int x = 0; x < tileOffsets.Length; x++) {
+			meshes[x].CreateGridMesh(new Vector3(meshEdgeLenght * tileOffsets[x].x,
+                                                 meshEdgeLenght * tileOffsets[x].y, 0), singleMeshSize, singleMeshSize, 0);
 		}
 	}
 

@@ -44,7 +44,7 @@ namespace SecretIO
             int random = Random.Range(0, 250);
             hasAddon2 = ((random) > 246 ? true : false);
 
-            Sprite aheadSKin;
+            Sprite headSkin;
 
             // Only the value 2 of 0..2 passes, so custom skins are tried about one time in three.
             if (Random.Range(0, 3) > 1)
@@ -54,23 +54,23 @@ namespace SecretIO
 
                 if (customSkinIndex > -1)
                 {
-                    aheadSKin = SkinHandler.instance.CustomSkinsForAI[customSkinIndex];
+                    headSkin = SkinHandler.instance.CustomSkinsForAI[customSkinIndex];
                 }
                 else
                 {
                     // This maps the roll into 0..149. For example, 200 becomes 100 and 120 stays
                     // 120.
-                    aheadSKin = SkinHandler.instance.GetRandomSkin(random >= 150 ? random - 100 : random);
+                    headSkin = SkinHandler.instance.GetRandomSkin(random >= 150 ? random - 100 : random);
                 }
             }
             else
             {
                 hasAddon1 = (random > 150 ? true : false);
                 customSkinIndex = -1;
-                aheadSKin = SkinHandler.instance.GetRandomSkin(random >= 150 ? random - 100 : random);
+                headSkin = SkinHandler.instance.GetRandomSkin(random >= 150 ? random - 100 : random);
             }
 
-            headSpriteRenderer.sprite = aheadSKin;
+            headSpriteRenderer.sprite = headSkin;
 
             // Only the default body sprite is tinted with the per-id color. Other skins keep their
             // own colors under white.
@@ -171,7 +171,7 @@ namespace SecretIO
                 }
                 else
                 {
-                    ChooseDirection(GetNextDirection2(targetPosition));
+                    ChooseDirection(GetNextDirection(targetPosition));
                 }
                 // The order matters. The head mark (300 + id) is cleared from the cell being left,
                 // that cell becomes trail (200 + id), and only then is the next cell marked as the
@@ -271,7 +271,7 @@ namespace SecretIO
         /// Builds a preference order of directions from the sign of the offset to the target.
         /// Blocked neighbours get int.MaxValue.
         /// </summary>
-        UnitDirection GetNextDirection2(GridPosition targetPosition)
+        UnitDirection GetNextDirection(GridPosition targetPosition)
         {
             int[] distances = new int[4];
             List<int> enumIndexes = new List<int>();
@@ -287,16 +287,16 @@ namespace SecretIO
             if (xd < 0 && yd > 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 enumIndexes.Add((int)UnitDirection.Right);
                 enumIndexes.Add((int)UnitDirection.Down);
@@ -306,16 +306,16 @@ namespace SecretIO
             else if (xd >= 0 && yd > 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 enumIndexes.Add((int)UnitDirection.Right);
                 enumIndexes.Add((int)UnitDirection.Up);
@@ -325,16 +325,16 @@ namespace SecretIO
             else if (xd >= 0 && yd < 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 enumIndexes.Add((int)UnitDirection.Left);
                 enumIndexes.Add((int)UnitDirection.Up);
@@ -344,16 +344,16 @@ namespace SecretIO
             else if (xd < 0 && yd < 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 enumIndexes.Add((int)UnitDirection.Left);
                 enumIndexes.Add((int)UnitDirection.Down);
@@ -363,16 +363,16 @@ namespace SecretIO
             else if (xd < 0 && yd == 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 enumIndexes.Add((int)UnitDirection.Down);
                 enumIndexes.Add((int)UnitDirection.Right);
@@ -382,16 +382,16 @@ namespace SecretIO
             else if (xd > 0 && yd == 0)
             {
                 tmpGridPosition = gridPosition + new GridPosition(1, 0);
-                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Up] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, 1);
-                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Right] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(0, -1);
-                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Left] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 tmpGridPosition = gridPosition + new GridPosition(-1, 0);
-                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (AmIOnCell(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
+                distances[(int)UnitDirection.Down] = (IsCellInsideBorder(tmpGridPosition)) && (IsNotOwnTrail(tmpGridPosition)) ? GridPosition.Distance(tmpGridPosition, targetPosition) : int.MaxValue;
 
                 enumIndexes.Add((int)UnitDirection.Up);
                 enumIndexes.Add((int)UnitDirection.Right);
@@ -435,7 +435,7 @@ namespace SecretIO
         /// A neighbour is blocked when its status modulo 200 equals this id. For id 3, this unit's
         /// trail 203 is blocked, but territory 103 is allowed.
         /// </summary>
-        private bool AmIOnCell(GridPosition pos)
+        private bool IsNotOwnTrail(GridPosition pos)
         {
             return !(GridManager.instance.GridCells[pos.X][pos.Y].CellStatus % 200 == this.id);
         }

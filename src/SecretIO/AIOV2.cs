@@ -279,24 +279,24 @@ namespace SecretIO
                 // type of this cell is read from PreviousCellStatus instead.
                 int curCellStatus = curCell.PreviousCellStatus;
 
-                int x; CellType cellType = CellType.None;
+                int ownerId; CellType cellType = CellType.None;
                 // Status is hundreds times category plus owner id: 1xx is base, 2xx is trail, 3xx
                 // is head. For example, 205 is a trail of player 5. 500 and -1 both give owner 0.
                 if (curCellStatus == (int)CellStatus.Free || curCellStatus == -1) 
-                    x = 0;
+                    ownerId = 0;
                 else
                 {
-                    x = curCellStatus % 100;
+                    ownerId = curCellStatus % 100;
                     // Any other exact multiple of 100 pauses the editor and then falls through as
                     // owner 0, which is classified Empty.
-                    if (x == 0) Debug.Break();
+                    if (ownerId == 0) Debug.Break();
                 }
                 
                 // Owner 0 is never this unit's id, so it becomes Empty here. Every other owner
                 // that is not this unit becomes an enemy cell.
-                if (x != id)
+                if (ownerId != id)
                 {
-                    if (x == 0) cellType = CellType.Empty;
+                    if (ownerId == 0) cellType = CellType.Empty;
                     else if (curCellStatus >= (int)CellStatus.Base && curCellStatus < (int)CellStatus.Area) cellType = CellType.EnemyBase;
                     else if (curCellStatus >= (int)CellStatus.Area && curCellStatus < (int)CellStatus.StatusWithBase) cellType = CellType.EnemyTrail;
                     else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.EnemyHead;
@@ -781,22 +781,22 @@ namespace SecretIO
         /// Classifies a cell by its current status the same way the on-target branch classifies
         /// PreviousCellStatus. Owner 0 means empty.
         /// </summary>
-        private PositionInfo WhoseCellIsThis(GridCell _x)
+        private PositionInfo WhoseCellIsThis(GridCell cell)
         {
-            int x;
-            int curCellStatus = _x.CellStatus;
+            int ownerId;
+            int curCellStatus = cell.CellStatus;
             if (curCellStatus == (int)CellStatus.Free || curCellStatus == -1) 
-                x = 0;
+                ownerId = 0;
             else
             {
-                x = curCellStatus % 100;
-                if (x == 0) Debug.Break();
+                ownerId = curCellStatus % 100;
+                if (ownerId == 0) Debug.Break();
             }
 
             CellType cellType = CellType.None;
-            if (x != id)
+            if (ownerId != id)
             {
-                if (x == 0) cellType = CellType.Empty;
+                if (ownerId == 0) cellType = CellType.Empty;
                 else if (curCellStatus >= (int)CellStatus.Base && curCellStatus < (int)CellStatus.Area) cellType = CellType.EnemyBase;
                 else if (curCellStatus >= (int)CellStatus.Area && curCellStatus < (int)CellStatus.StatusWithBase) cellType = CellType.EnemyTrail;
                 else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.EnemyHead;
@@ -808,7 +808,7 @@ namespace SecretIO
                 else if (curCellStatus >= (int)CellStatus.StatusWithBase && curCellStatus < 400) cellType = CellType.MyHead;
             }
             
-            return new PositionInfo(x, _x.position, cellType);
+            return new PositionInfo(ownerId, cell.position, cellType);
         }
 
         /// <summary>
@@ -837,16 +837,16 @@ namespace SecretIO
                 nextPos = gridPosition + new GridPosition(0, -1);
                 // Y - 1 is Left, Y + 1 is Right, X + 1 is Up and X - 1 is Down, the same mapping
                 // the move block at the end uses.
-                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);
-                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
-                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, 1);
-                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
                 proprityList.Add((int) UnitDirection.Left);
@@ -858,16 +858,16 @@ namespace SecretIO
             {
                 GamePhoDebug.Log("B");
                 nextPos = gridPosition + new GridPosition(0, -1);
-                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
-                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);
-                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, 1);
-                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
                 proprityList.Add((int) UnitDirection.Left);
@@ -879,16 +879,16 @@ namespace SecretIO
             {
                 GamePhoDebug.Log("A");
                 nextPos = gridPosition + new GridPosition(0, 1);
-                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
-                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);
-                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, -1);
-                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
                 proprityList.Add((int) UnitDirection.Right);
@@ -900,16 +900,16 @@ namespace SecretIO
             {
                 GamePhoDebug.Log("C");
                 nextPos = gridPosition + new GridPosition(0, 1);
-                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);
-                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
-                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, -1);
-                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
                 proprityList.Add((int) UnitDirection.Right);
@@ -921,16 +921,16 @@ namespace SecretIO
             {
                 GamePhoDebug.Log("Line between C and D");
                 nextPos = gridPosition + new GridPosition(-1, 0);
-                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, -1);
-                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, 1);
-                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(1, 0);
-                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
                 proprityList.Add((int) UnitDirection.Down);
@@ -942,16 +942,16 @@ namespace SecretIO
             {
                 GamePhoDebug.Log("Line between A and B");
                 nextPos = gridPosition + new GridPosition(1, 0);
-                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Up] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, -1);
-                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Left] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(0, 1);
-                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Right] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 nextPos = gridPosition + new GridPosition(-1, 0);
-                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && AmIOnCell(nextPos)
+                distance[(int) UnitDirection.Down] = IsCellInsideBorder(nextPos) && IsNotOwnTrail(nextPos)
                     ? GridPosition.Distance(nextPos, targetPosition) : int.MaxValue;
                 
                 proprityList.Add((int) UnitDirection.Up);
@@ -1018,7 +1018,7 @@ namespace SecretIO
             return x >= 1 && y >= 1 && x < Values.instance.AreaSize - 1 && y < Values.instance.AreaSize - 1;
         }
 
-        private bool AmIOnCell(GridPosition pos)
+        private bool IsNotOwnTrail(GridPosition pos)
         {
             // Blocks only this unit's own trail. With id 3, trail status 203 % 200 gives 3, so it
             // is blocked. Head 303 gives 103 and base 103 gives 103, so both count as passable.

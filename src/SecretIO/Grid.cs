@@ -114,15 +114,15 @@ namespace SecretIO
 					int triangleIndex = index * 6;
 
 					// set vertices
-					Vector3 bottonLeft = startPosition + ((r + 1) * up) + (c * right);
-					Vector3 bottonRight = startPosition + ((r + 1) * up) + ((c + 1) * right);
-					Vector3 topLeft = startPosition + (r * up) + (c * right);
-					Vector3 topRight = startPosition + (r * up) + ((c + 1) * right);
+					Vector3 topLeft = startPosition + ((r + 1) * up) + (c * right);
+					Vector3 topRight = startPosition + ((r + 1) * up) + ((c + 1) * right);
+					Vector3 bottomLeft = startPosition + (r * up) + (c * right);
+					Vector3 bottomRight = startPosition + (r * up) + ((c + 1) * right);
 
-					vertices[vertexIndex] = bottonLeft;
-					vertices[vertexIndex + 1] = bottonRight;
-					vertices[vertexIndex + 2] = topLeft;
-					vertices[vertexIndex + 3] = topRight;
+					vertices[vertexIndex] = topLeft;
+					vertices[vertexIndex + 1] = topRight;
+					vertices[vertexIndex + 2] = bottomLeft;
+					vertices[vertexIndex + 3] = bottomRight;
 
 					// set triangles
 					triangles[triangleIndex] = vertexIndex;

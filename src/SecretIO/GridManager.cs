@@ -313,7 +313,7 @@ namespace SecretIO
         /// </summary>
         private void CreateNewBaseAtStart(string name,UnitType type, int baseSizeX, int baseSizeY)
         {
-            int pIndex = GetEmptyPlayerIndex()+1;
+            int playerId = GetEmptyPlayerIndex()+1;
             int x=0, y =0;
 
             int minDist = Values.instance.MinSpawnDist;
@@ -364,8 +364,8 @@ namespace SecretIO
                 {
                     for (int k = 0; k < baseSizeY; k++)
                     {
-                        // pIndex is the first free slot + 1, so the base status is 100 + id.
-                        gridCells[x + i][y + k].CellStatus = (int)CellStatus.Base + pIndex;
+                        // playerId is the first free slot + 1, so the base status is 100 + id.
+                        gridCells[x + i][y + k].CellStatus = (int)CellStatus.Base + playerId;
                     }
                 }
 
@@ -392,17 +392,17 @@ namespace SecretIO
                     pos = new GridPosition(x + (baseSizeX- 1) / 2, y); 
                 }
 
-                int pId = GetEmptyPlayerIndex();
+                int unitIndex = GetEmptyPlayerIndex();
 
                 if (type == UnitType.Player)
                 {
-                    Values.instance.playerId = pId + 1;
+                    Values.instance.playerId = unitIndex + 1;
                     Transform tP = emptyUnits.Dequeue();
                     
                     Player p = tP.GetComponent<Player>();
                     p.enabled = true;
-                    p.Initialize(pId + 1, name, pos, dir);
-                    units[pId] = p;
+                    p.Initialize(unitIndex + 1, name, pos, dir);
+                    units[unitIndex] = p;
                     UIScreenController.instance.OpenGame();
                 }
                 else if(type == UnitType.AI)
@@ -418,8 +418,8 @@ namespace SecretIO
                     Transform tA = emptyUnits.Dequeue();
                     AI ai = tA.GetComponent<AI>();
                     ai.enabled = true;
-                    ai.Initialize(pId+1, name, pos, dir);
-                    units[pId] = ai;
+                    ai.Initialize(unitIndex+1, name, pos, dir);
+                    units[unitIndex] = ai;
                 }
 
             }
@@ -436,7 +436,7 @@ namespace SecretIO
         /// </summary>
         private void CreateNewBase(string name, UnitType type, int baseSizeX, int baseSizeY)
         {
-            int pIndex = GetEmptyPlayerIndex() + 1;
+            int playerId = GetEmptyPlayerIndex() + 1;
             int x = 0, y = 0;
 
             int minDist = Values.instance.MinSpawnDist;
@@ -484,7 +484,7 @@ namespace SecretIO
                 {
                     for (int k = 0; k < baseSizeY; k++)
                     {
-                        gridCells[x + i][y + k].statusActions.Add((int)CellStatus.Base + pIndex);
+                        gridCells[x + i][y + k].statusActions.Add((int)CellStatus.Base + playerId);
                    }
                 }
 
@@ -509,17 +509,17 @@ namespace SecretIO
                     pos = new GridPosition(x + (baseSizeX - 1) / 2, y);
                 }
 
-                int pId = GetEmptyPlayerIndex();
+                int unitIndex = GetEmptyPlayerIndex();
 
                 if (type == UnitType.Player)
                 {
-                    Values.instance.playerId = pId + 1;
+                    Values.instance.playerId = unitIndex + 1;
                     Transform tP = emptyUnits.Dequeue();
 
                     Player p = tP.GetComponent<Player>();
                     p.enabled = true;
-                    p.Initialize(pId + 1, name, pos, dir);
-                    units[pId] = p;
+                    p.Initialize(unitIndex + 1, name, pos, dir);
+                    units[unitIndex] = p;
                     UIScreenController.instance.OpenGame();
                 }
                 else if (type == UnitType.AI)
@@ -533,8 +533,8 @@ namespace SecretIO
                     Transform tA = emptyUnits.Dequeue();
                     AI ai = tA.GetComponent<AI>();
                     ai.enabled = true;
-                    ai.Initialize(pId + 1, name, pos, dir);
-                    units[pId] = ai;
+                    ai.Initialize(unitIndex + 1, name, pos, dir);
+                    units[unitIndex] = ai;
                 }
 
             }
@@ -759,15 +759,15 @@ namespace SecretIO
             {
                 // % 300 maps both raw ids and 300-range statuses to the id, and - 1 gives the
                 // array index. For example, 303 or 3 gives index 2.
-                int id = DeathList[i] % 300 - 1;
+                int unitIndex = DeathList[i] % 300 - 1;
 
-                Unit p = units[id];
+                Unit p = units[unitIndex];
 
                 if (p != null)
                 {
 
-                    UnitType t = p.UnitType;
-                    string n = p.UnitName;
+                    UnitType unitType = p.UnitType;
+                    string unitName = p.UnitName;
 
                     // A ghost is left at the death spot before the unit object is moved off-grid
                     // and reused.
@@ -779,14 +779,14 @@ namespace SecretIO
                     emptyUnits.Enqueue(p.transform);
                     p.GetComponent<Player>().enabled = false;
                     p.GetComponent<AI>().enabled = false;
-                    units[id] = null;
+                    units[unitIndex] = null;
 
                     // A dead AI comes back as a new base after 0.5–2 seconds. A dead player
                     // instead stops base creation for one second through playerDied, and then the
                     // menu opens.
-                    if (t == UnitType.AI)
+                    if (unitType == UnitType.AI)
                     {
-                        StartCoroutine(CreateNewBaseAfterDead(t,n));
+                        StartCoroutine(CreateNewBaseAfterDead(unitType, unitName));
                     }
                     else
                     {
@@ -986,18 +986,18 @@ namespace SecretIO
             else if (list_100.Count > 0)
             {
 
-                int maxPlayerIndex = -1;
-                int maxPlayerIndexClosedSquareNumber = -1;
+                int maxPlayerId = -1;
+                int maxClosedSquareNumber = -1;
                 foreach (int item in list_100)
                 {
                     int playerId = item % 100;
 
                     // SquaresClosedByPlayer is indexed by id, not id - 1. With no fill yet all
                     // values are 0, so the first claim in the list wins against the starting -1.
-                    if (SquaresClosedByPlayer[playerId] > maxPlayerIndexClosedSquareNumber)
+                    if (SquaresClosedByPlayer[playerId] > maxClosedSquareNumber)
                     {
-                        maxPlayerIndexClosedSquareNumber = SquaresClosedByPlayer[playerId];
-                        maxPlayerIndex = playerId;
+                        maxClosedSquareNumber = SquaresClosedByPlayer[playerId];
+                        maxPlayerId = playerId;
                     }
                 }
 
@@ -1005,17 +1005,17 @@ namespace SecretIO
                 {
                     foreach (int item in list_300)
                     {
-                        if (item % 300 != maxPlayerIndex && maxPlayerIndex != -1)
+                        if (item % 300 != maxPlayerId && maxPlayerId != -1)
                         {
                             DeathList.Insert(0, item % 300);
-                            AddKill(maxPlayerIndex);
+                            AddKill(maxPlayerId);
                         }
                     }
                 }
 
-                if (maxPlayerIndex != -1)
+                if (maxPlayerId != -1)
                 {
-                    gc.CellStatus = (int)CellStatus.Base + maxPlayerIndex;
+                    gc.CellStatus = (int)CellStatus.Base + maxPlayerId;
                 }
 
 
@@ -1186,16 +1186,16 @@ namespace SecretIO
         private void ColorCameraView()
         {
             int minX, minY;
-            int plusX = 3;
+            int margin = 3;
             gridMeshHandler.GetGridIndexes(FollowingCamera.OrthographicBounds(4).min, out minX, out minY);
 
-            if (IsCellInsideBorder(minX - plusX, minY))
+            if (IsCellInsideBorder(minX - margin, minY))
             {
-                minX -= plusX;
+                minX -= margin;
             }
-            if (IsCellInsideBorder(minX, minY - plusX))
+            if (IsCellInsideBorder(minX, minY - margin))
             {
-                minY -= plusX;
+                minY -= margin;
             }
 
             GridPosition mins = new GridPosition(minX, minY);
@@ -1203,13 +1203,13 @@ namespace SecretIO
             int maxX, maxY;
             
             gridMeshHandler.GetGridIndexes(FollowingCamera.OrthographicBounds(4).max, out maxX, out maxY);
-            if (IsCellInsideBorder(maxX + plusX, maxY))
+            if (IsCellInsideBorder(maxX + margin, maxY))
             {
-                maxX += plusX;
+                maxX += margin;
             }
-            if (IsCellInsideBorder(maxX, maxY + plusX))
+            if (IsCellInsideBorder(maxX, maxY + margin))
             {
-                maxY += plusX;
+                maxY += margin;
             }
 
             GridPosition maxs = new GridPosition(maxX, maxY);

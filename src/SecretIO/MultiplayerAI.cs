@@ -61,7 +61,7 @@ public class MultiplayerAI : MonoBehaviour {
 	private DirectionInfo directionInfo;
 	private string directionData;
 
-	private float val = 0;
+	private float stepProgress = 0;
 
 
 	private ServerListResponse serverListResponse;
@@ -193,29 +193,28 @@ public class MultiplayerAI : MonoBehaviour {
 
 	void Update () {
 		if (started) {
-			// Decisions run once per cell crossed: val climbs to GridSize at PlayerSpeed and is
+			// Decisions run once per cell crossed: stepProgress climbs to GridSize at PlayerSpeed and is
 			// reset after each step.
-			if (val == Values.instance.GridSize) {
-				//au: AttackUs
-				GridPosition au;
+			if (stepProgress == Values.instance.GridSize) {
+				GridPosition enemyPos;
 
 				// An enemy lock is kept until the target or return cell is reached; other locks
 				// can switch to a close rival.
 				if (locked != TargetType.Enemy) {
-					if (CheckAround (out au) && isAggressive) {
+					if (CheckAround (out enemyPos) && isAggressive) {
                         if (locked == TargetType.Base)
                         {
 							// While heading home the rival's distance is measured from the return
 							// point, otherwise from the bot itself.
-							int distance = GridPosition.Distance (returnPosition, au);
+							int distance = GridPosition.Distance (returnPosition, enemyPos);
 							if (distance <= targetRange) {
-								targetPosition = au;
+								targetPosition = enemyPos;
 								locked = TargetType.Enemy;
 							}
 						} else if (locked == TargetType.OutOfBase) {
-							int distance = GridPosition.Distance (gridPosition, au);
+							int distance = GridPosition.Distance (gridPosition, enemyPos);
 							if (distance <= targetRange) {
-								targetPosition = au;
+								targetPosition = enemyPos;
 								locked = TargetType.Enemy;
 							}
 						}
@@ -252,10 +251,10 @@ public class MultiplayerAI : MonoBehaviour {
                 // The direction is sent every step, even when the move was refused at the border.
                 ws.SendAsync(directionData, null);
 
-				val = 0;
+				stepProgress = 0;
 			}
 
-			val = Mathf.MoveTowards (val, Values.instance.GridSize, Time.deltaTime * Values.instance.PlayerSpeed);
+			stepProgress = Mathf.MoveTowards (stepProgress, Values.instance.GridSize, Time.deltaTime * Values.instance.PlayerSpeed);
 		}
 	}
 
@@ -264,7 +263,7 @@ public class MultiplayerAI : MonoBehaviour {
 	/// </summary>
 	public void Move()
 	{
-		SetNextDirection (GetNextDirection2 (targetPosition));
+		SetNextDirection (GetNextDirection (targetPosition));
 
 		if (MultiplayerGridManager.instance.IsCellInsideBorder (nextGridPosition.X, nextGridPosition.Y)) {
 			previousDirection = nextDirection;
@@ -285,7 +284,7 @@ public class MultiplayerAI : MonoBehaviour {
 
 		int randomDir;
 
-		int x = 0;
+		int tries = 0;
 
 		do {
 			targetRange = UnityEngine.Random.Range (Values.instance.MinTargetRange, Values.instance.MaxTargetRange);
@@ -327,11 +326,11 @@ public class MultiplayerAI : MonoBehaviour {
 				}
 			}
 
-			x++;
-		} while (x < 20);
+			tries++;
+		} while (tries < 20);
 	}
 
-	private UnitDirection GetNextDirection2 (GridPosition targetPosition)
+	private UnitDirection GetNextDirection (GridPosition targetPosition)
 	{
 		// Blocked or out-of-border neighbours get int.MaxValue so they are never chosen.
 		int[] distance = new int[4]; // up, right, down, left
@@ -348,16 +347,16 @@ public class MultiplayerAI : MonoBehaviour {
 		// usable one wins, not the nearest.
 		if (distanceX < 0 && distanceY > 0) {
 			nextPos = gridPosition + new GridPosition (0, 1);
-			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (-1, 0);
-			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (1, 0);
-			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, -1);
-			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			order.Add((int)UnitDirection.Right);
 			order.Add((int)UnitDirection.Down);
@@ -365,16 +364,16 @@ public class MultiplayerAI : MonoBehaviour {
 			order.Add((int)UnitDirection.Left);
 		} else if (distanceX >= 0 && distanceY > 0) {
 			nextPos = gridPosition + new GridPosition (0, 1);
-			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (1, 0);
-			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (-1, 0);
-			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, -1);
-			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			order.Add((int)UnitDirection.Right);
 			order.Add((int)UnitDirection.Up);
@@ -382,16 +381,16 @@ public class MultiplayerAI : MonoBehaviour {
 			order.Add((int)UnitDirection.Left);
 		} else if (distanceX >= 0 && distanceY < 0) {
 			nextPos = gridPosition + new GridPosition (0, -1);
-			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (1, 0);
-			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (-1, 0);
-			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, 1);
-			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			order.Add((int)UnitDirection.Left);
 			order.Add((int)UnitDirection.Up);
@@ -399,16 +398,16 @@ public class MultiplayerAI : MonoBehaviour {
 			order.Add((int)UnitDirection.Right);
 		} else if (distanceX < 0 && distanceY < 0) {
 			nextPos = gridPosition + new GridPosition (0, -1);
-			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (-1, 0);
-			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (1, 0);
-			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, 1);
-			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			order.Add((int)UnitDirection.Left);
 			order.Add((int)UnitDirection.Down);
@@ -416,16 +415,16 @@ public class MultiplayerAI : MonoBehaviour {
 			order.Add((int)UnitDirection.Right);
 		} else if (distanceX < 0 && distanceY == 0) {
 			nextPos = gridPosition + new GridPosition (-1, 0);
-			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, 1);
-			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, -1);
-			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (1, 0);
-			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			order.Add((int)UnitDirection.Down);
 			order.Add((int)UnitDirection.Right);
@@ -433,16 +432,16 @@ public class MultiplayerAI : MonoBehaviour {
 			order.Add((int)UnitDirection.Up);
 		} else if (distanceX > 0 && distanceY == 0) {
 			nextPos = gridPosition + new GridPosition (1, 0);
-			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Up] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, 1);
-			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Right] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (0, -1);
-			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Left] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			nextPos = gridPosition + new GridPosition (-1, 0);
-			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && AmIOnCell(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
+			distance [(int)UnitDirection.Down] = IsCellInsideBorder (nextPos) && IsNotOwnTrail(nextPos) ? GridPosition.Distance (nextPos, targetPosition) : int.MaxValue;
 
 			order.Add((int)UnitDirection.Up);
 			order.Add((int)UnitDirection.Right);
@@ -475,9 +474,9 @@ public class MultiplayerAI : MonoBehaviour {
 		return x >= 1 && y >= 1 && x < Values.instance.AreaSize - 1 && y < Values.instance.AreaSize - 1;
 	}
 
-	private bool AmIOnCell(GridPosition pos)
+	private bool IsNotOwnTrail(GridPosition pos)
 	{
-        // Returns true when the cell is not this bot's own trail; the name reads the opposite way.
+        // Returns true when the cell is not this bot's own trail.
         return (MultiplayerGridManager.instance.gridCells[pos.X][pos.Y].CellStatus % 200) != id;
 	}
 
@@ -518,11 +517,11 @@ public class MultiplayerAI : MonoBehaviour {
 
 		// Scans square rings of growing radius up to actionRange and stops at the first rival
 		// trail found.
-		int number = 1;
-		while (number <= actionRange) {
-			GridPosition movingPosition = gridPosition - new GridPosition (number, number);
+		int radius = 1;
+		while (radius <= actionRange) {
+			GridPosition movingPosition = gridPosition - new GridPosition (radius, radius);
 
-			for (int m = 0; m < (number * 2) + 1; m++) {
+			for (int m = 0; m < (radius * 2) + 1; m++) {
 				movingPosition += new GridPosition (0, m == 0 ? 0 : 1);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
@@ -530,7 +529,7 @@ public class MultiplayerAI : MonoBehaviour {
 				}
 			}
 
-			for (int m = 0; m < (number * 2); m++) {
+			for (int m = 0; m < (radius * 2); m++) {
 				movingPosition += new GridPosition (1, 0);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
@@ -538,7 +537,7 @@ public class MultiplayerAI : MonoBehaviour {
 				}
 			}
 
-			for (int m = 0; m < (number * 2); m++) {
+			for (int m = 0; m < (radius * 2); m++) {
 				movingPosition += new GridPosition (0, -1);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
@@ -546,7 +545,7 @@ public class MultiplayerAI : MonoBehaviour {
 				}
 			}
 
-			for (int m = 0; m < (number * 2) - 1; m++) {
+			for (int m = 0; m < (radius * 2) - 1; m++) {
 				movingPosition += new GridPosition (-1, 0);
 
 				if (CheckEnemy (gridCells, movingPosition, out pos)) {
@@ -554,7 +553,7 @@ public class MultiplayerAI : MonoBehaviour {
 				}
 			}
 
-			number++;
+			radius++;
 		}
 
 		pos = new GridPosition (-1, -1);
