@@ -42,7 +42,7 @@ public class CaptureScreenshot : MonoBehaviour
 
         iconTexture = ScaledTexture(iconTexture, (int)(width * multiplier), (int)(height * multiplier), FilterMode.Bilinear);
 
-        Color[] temp = iconTexture.GetPixels();
+        Color[] iconColors = iconTexture.GetPixels();
 
         iconPixels = new Color[iconTexture.width][];
         for (int i = 0; i < iconTexture.width; i++)
@@ -50,7 +50,7 @@ public class CaptureScreenshot : MonoBehaviour
             iconPixels[i] = new Color[iconTexture.height];
             for (int j = 0; j < iconTexture.height; j++)
             {             
-                iconPixels[i][j] = temp[iconTexture.width * j + i];
+                iconPixels[i][j] = iconColors[iconTexture.width * j + i];
             }
         }
     }

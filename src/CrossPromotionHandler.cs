@@ -158,9 +158,9 @@ public class CrossPromotionHandler : MonoBehaviour
                 {
                     GamePhoDebug.LogError(www.text);
 
-                    Data temp = JsonUtility.FromJson<Data>(www.text);
+                    Data envelope = JsonUtility.FromJson<Data>(www.text);
 
-                    CrossPromotionServiceResult cpsr = JsonUtility.FromJson<CrossPromotionServiceResult>(GamePhoSecurity.DecryptStringAES(temp.data));
+                    CrossPromotionServiceResult cpsr = JsonUtility.FromJson<CrossPromotionServiceResult>(GamePhoSecurity.DecryptStringAES(envelope.data));
 
                     GamePhoDebug.LogError(cpsr.imageUrl);
 

@@ -136,31 +136,31 @@ public class CustomSkinScreen : MonoBehaviour
             File.Delete(filePath);
         }
 
-        // The output has the mask's size. Here y runs over columns and x over rows. Transparent
+        // The output has the mask's size. Transparent
         // mask pixels become transparent white. Opaque pure-white pixels copy the canvas shifted a
         // quarter canvas width right, and any other opaque colour becomes black. For example, with
         // a 1024-wide canvas, mask column 10 reads canvas column 266.
         Texture2D t = new Texture2D(mask.width, mask.height);
 
-        for (int y = 0; y < mask.width; y++)
+        for (int x = 0; x < mask.width; x++)
         {
-            for (int x = 0; x < mask.height; x++)
+            for (int y = 0; y < mask.height; y++)
             {
-                if (mask.GetPixel(y, x).a > 0.5f)
+                if (mask.GetPixel(x, y).a > 0.5f)
                 {
 
-                    if (mask.GetPixel(y, x).Equals(Color.white))
+                    if (mask.GetPixel(x, y).Equals(Color.white))
                     {
-                        t.SetPixel(y, x, texture.GetPixel(y + texture.width / 4, x));
+                        t.SetPixel(x, y, texture.GetPixel(x + texture.width / 4, y));
                     }
                     else
                     {
-                        t.SetPixel(y, x, Color.black);
+                        t.SetPixel(x, y, Color.black);
                     }
                 }
                 else
                 {
-                    t.SetPixel(y, x, new Color(1, 1, 1, 0));
+                    t.SetPixel(x, y, new Color(1, 1, 1, 0));
                 }
             }
         }

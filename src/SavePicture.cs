@@ -49,19 +49,19 @@ public class SavePicture : MonoBehaviour
         // Only alpha is tested here. Opaque mask pixels copy the canvas from a quarter width minus
         // 12 pixels. For example, with a 1024-wide canvas, mask column 0 reads canvas column 244.
         // All other pixels become transparent white.
-        for (int y = 0; y < mask.width; y++)
+        for (int x = 0; x < mask.width; x++)
         {
-            for (int x = 0; x < mask.height; x++)
+            for (int y = 0; y < mask.height; y++)
             {
 
-                if (mask.GetPixel(y, x).a > 0.5f)
+                if (mask.GetPixel(x, y).a > 0.5f)
                 {
-                    t.SetPixel(y, x, texture.GetPixel(y + texture.width / 4 - 12, x));
+                    t.SetPixel(x, y, texture.GetPixel(x + texture.width / 4 - 12, y));
 
                 }
                 else
                 {
-                    t.SetPixel(y, x, new Color(1f, 1f, 1f, 0));
+                    t.SetPixel(x, y, new Color(1f, 1f, 1f, 0));
                 }
             }
         }

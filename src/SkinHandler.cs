@@ -51,17 +51,17 @@ public class SkinHandler : MonoBehaviour
 	
 	private void OnEnable()
 	{
-		SkinListView.OnSkinSelected += SkinItemView_OnSkinSelected;
+		SkinListView.OnSkinSelected += SkinListView_OnSkinSelected;
 		CustomSkinScreen.OnSkinUpdated += UpdateSkin;
 	}
 
 	private void OnDisable()
 	{
-		SkinListView.OnSkinSelected -= SkinItemView_OnSkinSelected;
+		SkinListView.OnSkinSelected -= SkinListView_OnSkinSelected;
 		CustomSkinScreen.OnSkinUpdated -= UpdateSkin;
 	}
 
-    private void SkinItemView_OnSkinSelected(int id, string skinName)
+    private void SkinListView_OnSkinSelected(int id, string skinName)
     {
         OpenSkin(skinName);
     }

@@ -114,12 +114,12 @@ namespace SecretIO
             var spacingWidth = grid.spacing.x;
             // Cell side fills the grid width: (width - count*spacing)/count. E.g. width 600, 3
             // cells, spacing 30: 170.
-            var paddingWidth = (size - (childCount * spacingWidth)) / childCount;
+            var buttonSize = (size - (childCount * spacingWidth)) / childCount;
             // The same cell scale factor shrinks or grows the title offset and font sizes to
             // match.
-            var ratio = paddingWidth / grid.cellSize.x;
+            var ratio = buttonSize / grid.cellSize.x;
 
-            grid.cellSize = new Vector2(paddingWidth, paddingWidth);
+            grid.cellSize = new Vector2(buttonSize, buttonSize);
 
             // set title pos
             var titlePosition = (swipeToggleTitle.transform as RectTransform).anchoredPosition;

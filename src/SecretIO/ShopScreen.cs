@@ -22,7 +22,7 @@ namespace SecretIO
         /// before a new one is built.
         /// </summary>
         public static Texture2D currentSkinConfTex;
-        public static Texture2D kiro;
+        public static Texture2D glassesAndNecklace;
         Rect rect;
 
         protected virtual void OnEnable()
@@ -40,7 +40,7 @@ namespace SecretIO
         void Awake()
         {
             // Both addon overlays are merged once, for skins that have both addons.
-            kiro  = TextureCombiner.Combine(glasses, necklace);
+            glassesAndNecklace = TextureCombiner.Combine(glasses, necklace);
             shareText.text = LanguageHandler.language.skins.shareCurrentSkin;
             SkinHandler_OnSkinUpdated();
 
@@ -76,7 +76,7 @@ namespace SecretIO
 
             if (!string.IsNullOrEmpty(SkinHandler.instance.SelectedAddonOne) && !string.IsNullOrEmpty(SkinHandler.instance.SelectedAddonTwo))
             {
-                currentSkinConfTex = TextureCombiner.Combine(currentScaled, kiro);
+                currentSkinConfTex = TextureCombiner.Combine(currentScaled, glassesAndNecklace);
 
             }
             else if (!string.IsNullOrEmpty(SkinHandler.instance.SelectedAddonOne))

@@ -297,7 +297,7 @@ namespace SecretIO
             MNP.HidePreloader();
         }
 
-        private void AndroidSocialGate_OnShareIntentCallback(bool arg1, string arg2)
+        private void AndroidSocialGate_OnShareIntentCallback(bool result, string package)
         {
             AndroidSocialGate.OnShareIntentCallback -= AndroidSocialGate_OnShareIntentCallback;
             MNP.HidePreloader();

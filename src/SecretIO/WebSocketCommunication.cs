@@ -56,7 +56,7 @@ namespace SecretIO
         
         
         
-        string cachedServerIp;
+        string cachedServerUrl;
 
         float timeMove = 0;
         string texString;
@@ -437,7 +437,7 @@ namespace SecretIO
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(cachedServerIp))
+                            if (string.IsNullOrEmpty(cachedServerUrl))
                             {
                                 yield return StartCoroutine(GetOptimalServer(serverListResponseData.servers,
                                     (string url) =>
@@ -451,7 +451,7 @@ namespace SecretIO
                             }
                             else
                             {
-                                StartCoroutine(VerifyServer(cachedServerIp, serverListResponseData.token));
+                                StartCoroutine(VerifyServer(cachedServerUrl, serverListResponseData.token));
                             }
                         }
                     }
@@ -468,12 +468,12 @@ namespace SecretIO
             }
         }
 
-        IEnumerator VerifyServer(string ip, string token)
+        IEnumerator VerifyServer(string url, string token)
         {
             WWWForm form = new WWWForm();
             form.AddField("data", GamePhoSecurity.EncryptStringAES(JsonUtility.ToJson(new VerifyServerRequest(token, SystemInfo.deviceUniqueIdentifier, userInfo.isBigger)), GamePhoSecurity.onlineKey));
             form.headers["Content-Type"] = "application/json";
-            UnityWebRequest www = UnityWebRequest.Post(ip + "/connection", form);
+            UnityWebRequest www = UnityWebRequest.Post(url + "/connection", form);
             yield return www.Send();
 
             GamePhoDebug.Log("Verify Text : " + www.downloadHandler.text);
@@ -481,7 +481,7 @@ namespace SecretIO
             {
                 GamePhoDebug.LogError("Verify Error : " + www.error);
                 GamePhoDebug.LogError("Verify responseCode : " + www.error);
-                cachedServerIp = null;
+                cachedServerUrl = null;
                 StartCoroutine(GetServerList());
             }
             else
@@ -490,11 +490,11 @@ namespace SecretIO
                 verifyServerResponseData = JsonUtility.FromJson<VerifyServerResponse.Data>(
                     GamePhoSecurity.DecryptStringAES(verifyServerResponse.data, GamePhoSecurity.onlineKey)
                     );
-                GamePhoDebug.LogError("Verify URL : " + ip);
+                GamePhoDebug.LogError("Verify URL : " + url);
                 GamePhoDebug.LogError("Verify Text : " + GamePhoSecurity.DecryptStringAES(verifyServerResponse.data, GamePhoSecurity.onlineKey));
                 GamePhoDebug.Log(verifyServerResponseData.ws);
                 userInfo.position = verifyServerResponseData.position;
-                cachedServerIp = ip;
+                cachedServerUrl = url;
                 Connect(verifyServerResponseData.ws);
             }
             www.Dispose();
