@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 5: the controller scheme (settings screen, change-controller popup, D-pad, swipe) and sound on/off.
+// The controller scheme (settings screen, change-controller popup, D-pad, swipe) and sound on/off.
 public class ControlsTests : SceneTest
 {
     // A fixed seed places the bases the same way each run.

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 6 and 7: the skins shop with its addons, and the custom skin painter.
+// The skins shop with its addons, and the custom skin painter.
 public class SkinTests : SceneTest
 {
     static SkinItemView Item(string skin)
